@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-using Gartenia.Core;
-using Gartenia.Core.Helper;
-using Gartenia.Xpl;
-using Gartenia.Data;
 
 namespace ThriftDataServer
 {
