@@ -8,6 +8,7 @@ namespace CyvaLix
     [Flags]
     internal enum ExtraDataParts
     {
+        NONE = 0,
         Pretreatment = 1,
         OCP = 2,
         OSC = 4,

@@ -633,7 +633,8 @@ namespace CyvaLix
                     {
                         Version = 3,
                         DataSource = filename,
-                        ForeignKeys = true
+                        ForeignKeys = true,
+                        FailIfMissing = true
                     };
 
                     SQLiteConnection dbConnection = new SQLiteConnection(_connectionStringBuilder.ConnectionString);
@@ -697,6 +698,7 @@ namespace CyvaLix
                 if (obj != null)
                 {
                     obj.DBConnection.Close();
+                    obj.DBConnectionCalc?.Close();
                 }
                 res = true;
             }
