@@ -671,10 +671,10 @@ namespace DataServer {
             P.Data[0] = c1;
             BitConverter.GetBytes(w1).CopyTo(P.Data, 1);
             BitConverter.GetBytes(w2).CopyTo(P.Data, 3);
-            Device.QueryState = RESULT.NONE;
+            Device.QueryState = 0;
             Device.WritePacket(P);
-            RESULT retval = Device.WaitForState(ref Device.QueryState);
-            Device.QueryState = RESULT.NONE-1;
+            RESULT retval = Device.WaitForState(ref Device.QueryState, 1);
+            Device.QueryState = -1;
             if (retval == RESULT.OK && Device.QueryResult.Data.Length != 0) {
                 w1 = BitConverter.ToInt16(Device.QueryResult.Data, 1);
                 w2 = BitConverter.ToInt16(Device.QueryResult.Data, 3);
@@ -686,10 +686,10 @@ namespace DataServer {
             P.Data[0] = c1;
             BitConverter.GetBytes(w1).CopyTo(P.Data,1);
             BitConverter.GetBytes(w2).CopyTo(P.Data, 5);
-            Device.QueryState = RESULT.NONE;
+            Device.QueryState = 0;
             Device.WritePacket(P);
-            RESULT retval = Device.WaitForState(ref Device.QueryState);
-            Device.QueryState = RESULT.NONE-1;
+            RESULT retval = Device.WaitForState(ref Device.QueryState, 1);
+            Device.QueryState = -1;
             if (retval == RESULT.OK && Device.QueryResult.Data.Length != 0) {
                 w1 = BitConverter.ToSingle(Device.QueryResult.Data, 1);
                 w2 = BitConverter.ToSingle(Device.QueryResult.Data, 5);
@@ -706,10 +706,10 @@ namespace DataServer {
             BitConverter.GetBytes(b2).CopyTo(P.Data, 2);
             BitConverter.GetBytes(b3).CopyTo(P.Data, 3);
             BitConverter.GetBytes(b4).CopyTo(P.Data, 4);
-            Device.QueryState = RESULT.NONE;
+            Device.QueryState = 0;
             Device.WritePacket(P);
-            RESULT retval = Device.WaitForState(ref Device.QueryState);
-            Device.QueryState = RESULT.NONE-1;
+            RESULT retval = Device.WaitForState(ref Device.QueryState, 1);
+            Device.QueryState = -1;
             if (retval == RESULT.OK && Device.QueryResult.Data.Length != 0) {
                 b1 = BitConverter.ToBoolean(Device.QueryResult.Data, 1);
                 b2 = BitConverter.ToBoolean(Device.QueryResult.Data, 2);

@@ -38,7 +38,7 @@ namespace DataServer
 			}
 			catch (Exception e)
 			{
-				this.logger.Error(e, "Exception in CheckPCexec");
+				logger.Error(e, "Exception in CheckPCexec");
 			}
 		}
 
@@ -629,7 +629,7 @@ namespace DataServer
 				}
 				catch (Exception e)
 				{
-					this.logger.Error(e, "Exception in GetRelativeTime");
+					logger.Error(e, "Exception in GetRelativeTime");
 				}
 
 			}

@@ -1,7 +1,5 @@
 using System;
 using System.Numerics;
-using DataServer.PacketProcessorDataHelpers;
-using DataServer.Properties;
 using NLog;
 using ThriftDataServer;
 

@@ -165,13 +165,6 @@ namespace DataServer {
 
         // local types
 
-        private enum EscanType {
-            FE,           // FE
-            Stat,         // static electrometer
-            Chrono,       // chrono and bias measurement
-            None          // none 
-        }
-
         private EscanType Fe_scan;
 
         #region Booster
@@ -212,17 +205,6 @@ namespace DataServer {
 
         #region Booster enums
 
-        internal enum TBoosterType {
-            Btp_0_None,
-            Btp_1_BoosterX,
-            Btp_2_Booster2,
-            Btp_3_Booster4,
-            Btp_4_Booster8,
-            Btp_5_HiPPower,
-            Btp_6_HiVPower,
-            Btp_7_Unbounded
-        };
-
         #endregion
 
         #endregion
@@ -248,8 +230,6 @@ namespace DataServer {
         }
 
         private int FErange = 0;
-
-        private readonly static Logger logger = LogManager.GetCurrentClassLogger();
 
         // current scan data and pulse settings to device
         internal Rscanproperties scanproperties;

@@ -102,6 +102,16 @@ namespace DataServer
             public byte b15;
         };
 
+        /// <summary>
+        /// Tags of processed records that have no type number of their own in PacketProcessorConfig.
+        /// </summary>
+        public enum ResultData : byte
+        {
+            EISingleData = 9,
+            EIStatusFlags = 10,
+            EndCycle = 12
+        }
+
         public enum ProgressRecordState : int
         {
             New = 0,

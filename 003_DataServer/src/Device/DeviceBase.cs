@@ -411,7 +411,7 @@ namespace DataServer.Device
                     {
                         PacketProcessorData.IDFPointRecord point_record = Processor.Config.IDFpoints[i];
 
-                        if (Processor.Config.IDFprogressList.ProgressRecord[point_record.WEXChannel].RecordState == PacketProcessorData.ProgressRecordState.NotInserted)
+                        if (Processor.Config.IDFprogressList.ProgressRecord[point_record.WEXChannel].RecordState == PacketProcessorData.ProgressRecordState.New)
                         {
                             StorageIDF.IDFStoreProgress(ref Processor.Config.IDFprogressList.ProgressRecord[point_record.WEXChannel], false);
                             Processor.Config.IDFprogressList.ProgressRecord[point_record.WEXChannel].RecordState = PacketProcessorData.ProgressRecordState.DefaultInserted;
@@ -1700,7 +1700,7 @@ namespace DataServer.Device
         internal IStorageInterface CreateNewStorage(bool measurement)
         {
             Boolean islog = Processor.BatchStorage != null;
-            StorageDatabase.StorageType t = measurement ? StorageDatabase.StorageType.Measurement : StorageDatabase.StorageType.RawData;
+            StorageDatabase.StorageType t = measurement ? StorageDatabase.StorageType.RawData : StorageDatabase.StorageType.Temporary;
             StorageDatabase newStorage = new StorageDatabase(SerialNumber, t, islog);
             logger.Info(">CreateNewStorage {0}", newStorage.Filename);
 

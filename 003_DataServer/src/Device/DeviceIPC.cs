@@ -5,7 +5,7 @@ using LibUsbDotNet.Main;
 using System.Linq;
 
 using ThriftDataServer;
-using DataServer.Shared;
+using Shared;
 
 namespace DataServer.Device
 {
@@ -141,7 +141,7 @@ namespace DataServer.Device
                             this.DataBuffer.Clear();
 
                             StartReadFromDeviceThread();
-                            StartWriteToStorageThread(Connected: true);
+                            StartWriteToStorageThread(start: true);
 
                             // Storage is only available after the write-to-storage thread has
                             // started.
@@ -330,7 +330,7 @@ namespace DataServer.Device
                             this.DataBuffer.Clear();
 
                             StartReadFromDeviceThread();
-                            StartWriteToStorageThread(Connected: true);
+                            StartWriteToStorageThread(start: true);
 
                             this.Storage = this.writeThread.GetStorage();
 

@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using DataServer;
+using Shared;
+using Thrift.Protocol;
+using Thrift.Server;
+using Thrift.Transport;
+using ThriftDataServer;
+using Xunit;
+
+namespace Tests.DataServer
+{
+    /// <summary>
+    /// Serves the DataServer's Thrift processor on a loopback port the way Program.Main does, and
+    /// talks to it through a DataServerService.Client. The server runs in an application domain
+    /// whose entry assembly is DataServer.exe (Config places its folders beside it); Main, run there
+    /// without arguments, returns at once.
+    /// </summary>
+    public class DataServerServiceTests : IDisposable
+    {
+        private static TServer server;
+        private readonly AppDomain domain;
+        private readonly int port;
+
+        public DataServerServiceTests()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            string folder = Path.GetDirectoryName(typeof(DataServerServiceTests).Assembly.Location);
+            domain = AppDomain.CreateDomain("DataServer", null, new AppDomainSetup { ApplicationBase = folder });
+            domain.ExecuteAssembly(Path.Combine(folder, "DataServer.exe"), new string[0]);
+            domain.SetData("port", port);
+            domain.DoCallBack(StartServer);
+        }
+
+        private static void StartServer()
+        {
+            var processor = new DataServerService.Processor(new DataServerServiceHandler());
+            int port = (int)AppDomain.CurrentDomain.GetData("port");
+            server = new TThreadPoolServer(processor, new TServerSocket(new TcpListener(IPAddress.Loopback, port)));
+            new Thread(server.Serve) { IsBackground = true }.Start();
+        }
+
+        private static void StopServer()
+        {
+            server.Stop();
+        }
+
+        public void Dispose()
+        {
+            domain.DoCallBack(StopServer);
+            AppDomain.Unload(domain);
+        }
+
+        private T Call<T>(Func<DataServerService.Client, T> call)
+        {
+            using (var transport = new TSocket("127.0.0.1", port))
+            using (var client = new DataServerService.Client(new TBinaryProtocol(transport)))
+            {
+                for (int retry = 0; !transport.IsOpen; retry++)
+                {
+                    try
+                    {
+                        transport.Open();
+                    }
+                    catch (Exception) when (retry < 50)
+                    {
+                        Thread.Sleep(20);
+                    }
+                }
+                return call(client);
+            }
+        }
+
+        [Fact]
+        public void ConnectToSimulatedInstrumentGivesDeviceRecord()
+        {
+            var settings = new USBDeviceSettings
+            {
+                SerialNumber = "Z1",
+                SerialNumberInternal = "Z1",
+                SerialNumberPIP = "",
+                DriverType = TDeviceDriver.Ddr_UsbDummy,
+                DeviceIndex = 0,
+                Description = "dummy"
+            };
+            Assert.Equal(RESULT.OK, Call(c => c.SetUSBDeviceSettings(settings)));
+            Assert.Equal(RESULT.OK, Call(c => c.Connect()));
+
+            DeviceRecord record = Call(c => c.GetDeviceRecord());
+            Assert.True(record.HasData);
+            Assert.Equal("IVZ1", record.SerialNumber);
+            Assert.True(record.FirmwareVersion >= 678);
+
+            Assert.Equal(RESULT.OK, Call(c => c.Disconnect(DisconnectOptions.ABORT)));
+        }
+    }
+}
