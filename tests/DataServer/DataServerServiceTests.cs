@@ -17,26 +17,31 @@ namespace Tests.DataServer
     /// Serves the DataServer's Thrift processor on a loopback port the way Program.Main does, and
     /// talks to it through a DataServerService.Client. The server runs in an application domain
     /// whose entry assembly is DataServer.exe (Config places its folders beside it); Main, run there
-    /// without arguments, returns at once.
+    /// without arguments, returns at once. The domain is made once for the test run (under Mono a
+    /// second domain crashes after one that loaded this assembly was unloaded); each test gets its
+    /// own handler on its own port.
     /// </summary>
-    public class DataServerServiceTests : IDisposable
+    public abstract class DataServerTestBase : IDisposable
     {
         private static TServer server;
-        private readonly AppDomain domain;
+        private static readonly Lazy<AppDomain> domain = new Lazy<AppDomain>(() =>
+        {
+            string folder = Path.GetDirectoryName(typeof(DataServerServiceTests).Assembly.Location);
+            var d = AppDomain.CreateDomain("DataServer", null, new AppDomainSetup { ApplicationBase = folder });
+            d.ExecuteAssembly(Path.Combine(folder, "DataServer.exe"), new string[0]);
+            return d;
+        });
         private readonly int port;
 
-        public DataServerServiceTests()
+        protected DataServerTestBase()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
 
-            string folder = Path.GetDirectoryName(typeof(DataServerServiceTests).Assembly.Location);
-            domain = AppDomain.CreateDomain("DataServer", null, new AppDomainSetup { ApplicationBase = folder });
-            domain.ExecuteAssembly(Path.Combine(folder, "DataServer.exe"), new string[0]);
-            domain.SetData("port", port);
-            domain.DoCallBack(StartServer);
+            domain.Value.SetData("port", port);
+            domain.Value.DoCallBack(StartServer);
         }
 
         private static void StartServer()
@@ -54,11 +59,10 @@ namespace Tests.DataServer
 
         public void Dispose()
         {
-            domain.DoCallBack(StopServer);
-            AppDomain.Unload(domain);
+            domain.Value.DoCallBack(StopServer);
         }
 
-        private T Call<T>(Func<DataServerService.Client, T> call)
+        protected T Call<T>(Func<DataServerService.Client, T> call)
         {
             using (var transport = new TSocket("127.0.0.1", port))
             using (var client = new DataServerService.Client(new TBinaryProtocol(transport)))
@@ -78,19 +82,26 @@ namespace Tests.DataServer
             }
         }
 
-        [Fact]
-        public void ConnectToSimulatedInstrumentGivesDeviceRecord()
+        protected static USBDeviceSettings DummySettings(string serial)
         {
-            var settings = new USBDeviceSettings
+            return new USBDeviceSettings
             {
-                SerialNumber = "Z1",
-                SerialNumberInternal = "Z1",
+                SerialNumber = serial,
+                SerialNumberInternal = serial,
                 SerialNumberPIP = "",
                 DriverType = TDeviceDriver.Ddr_UsbDummy,
                 DeviceIndex = 0,
                 Description = "dummy"
             };
-            Assert.Equal(RESULT.OK, Call(c => c.SetUSBDeviceSettings(settings)));
+        }
+    }
+
+    public class DataServerServiceTests : DataServerTestBase
+    {
+        [Fact]
+        public void ConnectToSimulatedInstrumentGivesDeviceRecord()
+        {
+            Assert.Equal(RESULT.OK, Call(c => c.SetUSBDeviceSettings(DummySettings("Z1"))));
             Assert.Equal(RESULT.OK, Call(c => c.Connect()));
 
             DeviceRecord record = Call(c => c.GetDeviceRecord());

@@ -567,7 +567,7 @@ ON CONFLICT(file, measurement_id) DO UPDATE SET start_time=@start_time, end_time
 
                 // Any index below version 5 is rebuilt from scratch by dropping the table; the
                 // next rescan fills it again from the data files.
-                if (ver <= 4)
+                else if (ver <= 4)
                 {
                     using (SQLiteCommand cmd = new SQLiteCommand("DROP TABLE measurements;", dbConnection))
                     {

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using NLog;
 using ThriftDataServer;
 using ThriftDataServerManager;
-using DataServer = EvnoTix.DataServerManager;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;

@@ -1201,6 +1201,18 @@ namespace DataServer.Device
         /// </summary>
         public override RESULT RunRecovery()
         {
+            // A port opened here is closed again afterwards, as ExecuteUSBDeviceCommand does.
+            if (driver.IsOpen == false)
+            {
+                RESULT opened = Open();
+                if (opened == RESULT.OK)
+                {
+                    opened = RunRecovery();
+                    Close();
+                }
+                return opened;
+            }
+
             // An already open port is reused as is, without resetting parameters.
             RESULT result = driver.IsOpen ? RESULT.OK : Open();
 

@@ -1,0 +1,34 @@
+// Resources of the manager. DSPrivateKey is a generated test key (ssh-keygen -t rsa -m PEM); its public half is stubs/datasecure/ds_key.pub. The real boxes' key is not known.
+namespace DataServerManager.Properties
+{
+    internal static class Resources
+    {
+        internal const string DSPrivateKey = @"-----BEGIN RSA PRIVATE KEY-----
+MIIEogIBAAKCAQEAnQk4kkw4X22G+xOMWdUimySDTMxUstR7ms/muOq9lnZTZ+1t
+OJ8u0XHB4XtvKmZKTpSgEKqr1nf6nhhNm8TYfQh0DiOI4PmEAaTdv1rYklIWPoEv
+nVqkpw+0fvv2S099UENP0cB2L5WDmMNEcM0vdwW7UEYrf7chCqoCHk/pN5EgVllB
+f/JYdoaLzwE2uDMY7wue3PGNNZCinyk4PeMZZMLx6nwMOVBiRvuyd8TgtdENAUeV
+Aan/+1o4i2n2S50/roxWzDkmdMTU/Nz2qyBt9RW0GjIbrhbJoFn/gDjVMdegeRE5
+U8AlixDSZfPcnfMh7EFaMKVE8tTKwlkErOFtPwIDAQABAoIBAC9ePy6+CAkc+CjX
+IjBcvpYOov5w6iGRP4GYsa9Yu3xdz9XbA+We+pfZ2RJDUep3tXVTlp7AZJoKUdIL
+YamZbHX2rU8wf9Lg4OVADlVwuUAVu7j57dtoop7z+U2OgiIAZbvmufZ6uAutbWcQ
+i538/pLH61MQ/4EEQ9a8JmxvTVlhl7wnBbYnYGfg9ClRaYF4d05skh2FNpT3jyZX
+cQJ/YXjmySf9KRcmkJZuuCa2a0CYWiSO4Wrgo60lrXsS1INvW/CH9t0veoblRnWA
+kUq2x6a/jqJbxuCdr39rf20RilNjOTMBI9KuB9p76qa9a+aVuiksUfSMbnswnbNL
+vuN19lECgYEA07tKCmjEPKh+Jae0Xticbdz+IOsIUej1wK4FzA5dh+BD7z7pvbcE
+XFVzDLKBvQQ6Z7fUe+SdY9aZb1wYaEGVmF9r/7yV5/5+/REUSkM1rCua4cCeRgly
+Q+6Dg0AYDW4bsOWmLGIYggrnk0NzAdxw4D09/OZUDfXelZkkw7wRlzECgYEAvd5o
+k+TI0fsKv7lzpLdizoqtFFmv8KJgds8KRPRoKoRUtx+ZNTu0f/hrTU+KU1EXSW2R
+Cd/khDBj8/Ev+yodat+TweOpcBF14GFUaXbakkRbzuZdCLS5wjOiewaf3ZERKHE+
+14PZHQJhu3ieg7GUK2k+7qk6fmsN1GaFxwB1D28CgYAHCISoHdzO6wXtuElskSN5
+HssuSsBnACcRtHYq1htTRSbcjqlzDN5PNuNwe4mFvts10Mx1JR35UAqewV9qLyuJ
++Tl8MEaGg1SykVusL9lbk8M8VoqrZurtyMGDnaBu6cZvtOE1Pjj0MOqKYMY0PJ9f
+Q4mImhoWsKEpNQIcomWvMQKBgH8tjKsTohhUqXyGwhlg5QQoC4sIEDuE6ExsnhpW
+A7gG75/BwKPRnDPjuCwOzT7FoG2EwJP2rmCE8U6jDVqVeSLvI0/KKOJyL5zeVOZX
+wEwdEcnisAp2075rS7hQVaDZ3L5ULJ27KSCvSbuDLdpUhkUVuBuwqwemuZq+GXmU
+qtRtAoGAPvs+5ezBl5LKze/O0i7mZkB96Z0kLpj5beRjrL3hLlNYnzkBPIuyb198
+G0Hr5KteZkOiIPWoZLqDCwPpOYAC9XQOjFGmoCFtYdSfavfGS3AUS6oSpMn5a2Bs
+Siavdbzb9YR1zdTNAiCkF5TRUAn9Ue0FXwZGLAG+jZdo6AzhVsw=
+-----END RSA PRIVATE KEY-----";
+    }
+}
