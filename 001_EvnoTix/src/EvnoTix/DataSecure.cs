@@ -112,8 +112,7 @@ namespace EvnoTix
                     dt = dt.AddHours(-5);
                 }
 
-                Helper.SetDateTime(Settings, dt);
-                result = true;
+                result = Helper.SetDateTime(Settings, dt);
             }
 
             return result;
@@ -210,9 +209,9 @@ namespace EvnoTix
             return result;
         }
 
-        public void Restart()
+        public bool Restart()
         {
-            Helper.Restart(Settings);
+            return Helper.Restart(Settings);
         }
 
         static readonly Logger logger = LogManager.GetCurrentClassLogger();

@@ -135,12 +135,6 @@ namespace EvnoTix
             return stuff;
         }
 
-        /// <summary>
-        /// Parser state is shared between GetDevices and SendCommand, so one instance must not run
-        /// both at the same time.
-        /// </summary>
-        PacketPart state;
-
         public DataSecureHelper()
         {
             RetryConnectCounter = 0;
@@ -276,10 +270,10 @@ namespace EvnoTix
                         NetworkStream stream = Client.GetStream();
 
                         // send the password
-                        if (Settings.Password.Length != 0)
+                        if (!string.IsNullOrEmpty(Settings.Password))
                             SendPassword(ref stream, Settings.Password);
 
-                        state = PacketPart.start;
+                        PacketPart state = PacketPart.start;
                         Int32 length = 0;
                         Int32 cnt = 0;
                         byte[] buffer = new byte[1];
@@ -566,7 +560,7 @@ namespace EvnoTix
 
                         SendCommand(ref stream, Command);
 
-                        state = PacketPart.start;
+                        PacketPart state = PacketPart.start;
                         Int32 length = 0;
                         Int32 cnt = 0;
                         byte[] buffer = new byte[1];
@@ -593,14 +587,10 @@ namespace EvnoTix
                                         break;
 
                                     case PacketPart.payload:
-                                        // The frame only moves on to crc when
-                                        // ProcessCommandPayload returns true, meaning an 'r'
-                                        // reply. After an 'R' or an unknown reply, cnt stays at
-                                        // length and the next pass reads 0 bytes, so the parser
-                                        // stays in payload until the loop times out.
                                         cnt += stream.Read(buffer, cnt, (length - cnt));
-                                        if ((cnt == length) && ProcessCommandPayload(ref buffer))
+                                        if (cnt == length)
                                         {
+                                            ProcessCommandPayload(ref buffer);
                                             cnt = 0;
                                             state = PacketPart.crc;
                                         }
@@ -656,8 +646,6 @@ namespace EvnoTix
                             RetryConnectCounter,
                             RetryConnectCounterMax);
                         // As in GetDevices, only the attempt that reaches the limit returns true.
-                        // This method also returns true from its catch block, so a failed send can
-                        // still look successful to the caller.
                         if (RetryConnectCounter == RetryConnectCounterMax)
                         {
                             ok = true;
@@ -668,7 +656,7 @@ namespace EvnoTix
             catch (Exception e)
             {
 				logger.Fatal(e, "Exception in SendCommand");
-                ok = true;
+                ok = false;
             }
             return ok;
         }
@@ -719,15 +707,15 @@ namespace EvnoTix
                 logger.Error("Can't write");
         }
 
-        public void SetDateTime(DataSecureSettings Settings, DateTime dateTime)
+        public bool SetDateTime(DataSecureSettings Settings, DateTime dateTime)
         {
             // The box receives the time as text in yyyy-MM-dd HH:mm:ss format, with no time zone.
             // It uses the Kind of the DateTime passed in, unchanged.
-            SendCommand(Settings, "rtc time set " + dateTime.ToString("yyyy-MM-dd HH:mm:ss"));
+            return SendCommand(Settings, "rtc time set " + dateTime.ToString("yyyy-MM-dd HH:mm:ss"));
         }
-        public void Restart(DataSecureSettings Settings)
+        public bool Restart(DataSecureSettings Settings)
         {
-            SendCommand(Settings, "restart");
+            return SendCommand(Settings, "restart");
         }
 
         private void ProcessPayload(ref byte[] payload, ref Dictionary<string, ThriftDataServer.DataSecureDeviceSettings> devices, ref DataSecureInfo DataSecureInfo, DataSecureSettings Settings)
@@ -776,8 +764,6 @@ namespace EvnoTix
                         close = false;
                         break;
                     case 'r':
-                        // 'r' ends the reply so that the frame moves on to the checksum. 'R' keeps
-                        // the parser waiting.
                         close = true;
                         break;
                     default:
