@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -48,7 +51,29 @@ namespace EvnoTix.Tests
             ui.IsBackground = true;
             ui.Start();
             ready.Wait();
+            WaitForFreePort(DataServer.Config.DSMPort);
             server = Program.StartServer(Handler, DataServer.Config.DSMPort);
+        }
+
+        /// <summary>
+        /// While another test run's manager (or manager double) holds the port, this one cannot
+        /// serve and the calls would reach that one: wait until the port is free.
+        /// </summary>
+        private static void WaitForFreePort(int port)
+        {
+            for (var clock = Stopwatch.StartNew(); ; Thread.Sleep(200))
+            {
+                var probe = new TcpListener(IPAddress.Loopback, port);
+                try
+                {
+                    probe.Start();
+                    probe.Stop();
+                    return;
+                }
+                catch (SocketException) when (clock.ElapsedMilliseconds < 120000)
+                {
+                }
+            }
         }
 
         /// <summary>Calls the served manager through a DataServerManagerService.Client.</summary>
@@ -80,7 +105,7 @@ namespace EvnoTix.Tests
         }
     }
 
-    public class ManagerTests : IClassFixture<ManagerFixture>
+    public partial class ManagerTests : IClassFixture<ManagerFixture>
     {
         private readonly ManagerFixture manager;
 

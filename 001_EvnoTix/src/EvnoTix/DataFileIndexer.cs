@@ -60,7 +60,9 @@ ON CONFLICT(file, measurement_id) DO UPDATE SET start_time=@start_time, end_time
         private void CreateFileWatcher()
         {
             Watcher = new FileSystemWatcher();
-            Watcher.Path = DataServer.Config.MeasurementsPath;
+            // The watcher takes its path literally: the full path, so that under Mono the
+            // configured backslashes still name the measurements folder.
+            Watcher.Path = Path.GetFullPath(DataServer.Config.MeasurementsPath);
             Watcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.DirectoryName;
             Watcher.Filter = "*." + DataServer.Config.PostFixProcessedDataDB;
             Watcher.IncludeSubdirectories = true;

@@ -183,6 +183,10 @@ namespace EvnoTix
             };
 
             DataServers.TryAdd(serialnumber, new DataServerProcess(device, settings));
+            Task.Factory.StartNew(() =>
+            {
+                NotifyListenersDeviceAdded(device, GetDeviceStatus(serialnumber));
+            });
 
             UpdateDeviceInfoList();
 
@@ -199,6 +203,7 @@ namespace EvnoTix
             else
             {
                 DataServerManager.DeviceTempSetting tSetting = new DataServerManager.DeviceTempSetting(tempinfo);
+                tSetting.SerialNumber = serialnumber;
                 tSetting.SendTemp += onSendTemp;
                 DeviceTempSettings.Add(serialnumber, tSetting);
             }
@@ -907,6 +912,7 @@ namespace EvnoTix
                         Parallel.ForEach(devicelist, dsdevice =>
                         {
                             dataSecureDevices.Add(dsdevice.Key);
+                            dsdevice.Value.VersionApp = ds.Value.DataSecureInfo.VersionApp;
                             if (DataServers.ContainsKey(dsdevice.Key))
                             {
                                 DataServers[dsdevice.Key].SendDataSecureDeviceSettings(dsdevice.Value);
@@ -932,7 +938,6 @@ namespace EvnoTix
                                     device.DisplaySerialNumber = ChannelNamer.GetChannelName(device);
                                 }
 
-                                dsdevice.Value.VersionApp = ds.Value.DataSecureInfo.VersionApp;
                                 if (DataServers.TryAdd(dsdevice.Key, new DataServerProcess(device, dsdevice.Value)))
                                 {
                                     logger.Info("Start datasecure dataserver " + dsdevice.Key);
@@ -1489,7 +1494,7 @@ namespace EvnoTix
             {
                 try
                 {
-                    dataSecure.Restart();
+                    success = dataSecure.Restart();
                 }
                 catch (Exception ex)
                 {

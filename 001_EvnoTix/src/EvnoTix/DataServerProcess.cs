@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using NLog;
@@ -176,11 +177,25 @@ namespace EvnoTix
         }
 
         /// <summary>
-        /// The DataServer service has no call that takes a temperature, so it is only logged.
+        /// Hands a temperature to the running measurement as an update packet (UpdateInfo), which
+        /// the DataServer stores with the measurement: metadata "Temperature t" = time.
         /// </summary>
-        public void SendNewTempToDevice(double temp)
+        public RESULT SendNewTempToDevice(double temp)
         {
-            logger.Warn("Temperature {0} for {1} not sent: the DataServer has no call for it", temp, DeviceInfo.SerialNumber);
+            UpdateInfo info = new UpdateInfo
+            {
+                DateTime = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+                UpdInfo = string.Format(CultureInfo.InvariantCulture, "Temperature {0}", temp)
+            };
+            using (MemoryStream memory = new MemoryStream())
+            using (TStreamTransport transport = new TStreamTransport(memory, memory))
+            using (TProtocol protocol = new TBinaryProtocol(transport))
+            {
+                info.Write(protocol);
+                // 0x5551: the DataServer's update packet (UPDATE_PACKET)
+                Packet packet = new Packet { Id = 0x5551, Data = memory.ToArray() };
+                return Call("WritePacket", client => client.WritePacket(packet));
+            }
         }
 
         /// <summary>

@@ -11,6 +11,8 @@ namespace DataServerManager
     class DeviceTempSetting
     {
         public DeviceTempInfo deviceTempInfo;
+        // The device this setting belongs to: it gets the temperatures.
+        public string SerialNumber;
 
         public event EventHandler<EvnoTix.SendTempEventArgs> SendTemp;
 
@@ -20,11 +22,17 @@ namespace DataServerManager
         }
 
         /// <summary>
-        /// True when this setting takes its temperature from the device with this serial number.
+        /// True when this setting takes its temperature from the device with this serial number;
+        /// the temperature is then sent on to the device the setting belongs to (SendTemp).
         /// </summary>
         public bool SetNewTemp(string serialnumber, double temp)
         {
-            return deviceTempInfo.TempControl && deviceTempInfo.TempExternal && deviceTempInfo.SourceSerialNumber == serialnumber;
+            bool dependent = deviceTempInfo.TempControl && deviceTempInfo.TempExternal && deviceTempInfo.SourceSerialNumber == serialnumber;
+            if (dependent)
+            {
+                SendTemp?.Invoke(this, new EvnoTix.SendTempEventArgs { SerialNumber = SerialNumber, TempValue = temp });
+            }
+            return dependent;
         }
     }
 }
