@@ -30,6 +30,8 @@ namespace DataServer {
                 device = new Device.DeviceDataSecure(settings);
                 device.StatusChanged += OnStatusChanged;
                 device.OnMeasurementAdded += OnMeasurementAdded;
+                // The device raised its first status before these handlers were attached.
+                device.OnStatusChanged();
             }
             else
             {
@@ -64,6 +66,8 @@ namespace DataServer {
                         logger.Fatal("SetUSBDeviceSettings should not be called with this type: {0}",settings.DriverType.ToString());
                         break;
                 }
+                // The device raised its first status before these handlers were attached.
+                device?.OnStatusChanged();
             }
             else {
                 device.SetUSBDeviceSettings(settings);

@@ -74,7 +74,16 @@ namespace DataServer
 
     public RESULT ExecuteMethod()
     {
-      // Only the start command is sent; the method must already have been defined and written.
+      // The stored method (MT) is defined again and its M packet is sent before the start command.
+      Packet stored = new Packet();
+      Device.RetrieveMethod(ref stored);
+      if (Device.Processor.Config.ProcessMethod(ref stored) == RESULT.OK)
+      {
+        DefineMethod(Device.Processor.Config.Method.Parameters);
+        Device.ReceivedMresponse = false;
+        Device.WritePacket(M);
+        Device.WaitForResponse(ref Device.ReceivedMresponse);
+      }
       return SendStartPacket();
     }
   }

@@ -364,9 +364,6 @@ namespace DataServer
             if (dbConnectionWriter != null)
             {
                 StopTransactionTimer();
-                // The timer is disposed here, but Initialize created it, so a writer that is
-                // closed and then reopened has no usable timer.
-                TransactionTimer.Dispose();
                 WalCheckpoint(ref dbConnectionWriter);
                 IntegrityCheck(ref dbConnectionWriter);
 
@@ -809,8 +806,7 @@ namespace DataServer
 
                     // These placeholders are filled in only after the commit, because
                     // IDFUpdateMethodParameters does not run inside this transaction and would not
-                    // see uncommitted rows otherwise. A failure after the commit still triggers
-                    // Rollback on a transaction that has already been committed.
+                    // see uncommitted rows otherwise. A failure after the commit is only logged.
                     IDFUpdateMethodParameters("Report.Process data", ":DbFileName", Filename);
                     IDFUpdateMethodParameters("Report.Process data", ":DbFileMeasId", MeasurementID.ToString());
 
@@ -829,7 +825,11 @@ namespace DataServer
                 catch (Exception e)
                 {
                     logger.Error(e, "Exception in insert");
-                    tra.Rollback();
+                    // After the commit the transaction has no connection left to roll back.
+                    if (tra.Connection != null)
+                    {
+                        tra.Rollback();
+                    }
                 }
             }
             return MeasurementID;
@@ -1594,7 +1594,7 @@ namespace DataServer
             InsertPointFraCommand.Parameters.Add(ParameterPointFraData2);
             ParameterPointFraFraQuality = InsertPointFraCommand.CreateParameter();
             ParameterPointFraFraQuality.DbType = DbType.Double;
-            ParameterPointFraFraQuality.ParameterName = "@paramPointFraFraQuality";
+            ParameterPointFraFraQuality.ParameterName = "@paramPointFraFraquality";
             InsertPointFraCommand.Parameters.Add(ParameterPointFraFraQuality);
             ParameterPointFraOhr = InsertPointFraCommand.CreateParameter();
             ParameterPointFraOhr.DbType = DbType.Double;

@@ -562,7 +562,7 @@ namespace DataServer.Device
                     logger.Warn("File {0} is not in the measurement folder", filename);
                     return RESULT.FAILED;
                 }
-                if (filename.EndsWith(Config.PostFixBatchIndexDB))
+                if (filename.EndsWith(Config.PostFixBatchIndexDB) && File.Exists(Config.ActiveMeasurementsPath + filename))
                 {
                     DeleteBatchStorageFiles(filename);
                 }
@@ -860,7 +860,8 @@ namespace DataServer.Device
                 }
                 if (ret == RESULT.OK)
                 {
-                    ret = WaitForState(ref DeviceRecordState, 1);
+                    // Only a record sent to the device is answered.
+                    ret = ApplyToDevice ? WaitForState(ref DeviceRecordState, 1) : RESULT.OK;
                     DeviceRecordState = -1;
                     if (ret == RESULT.OK)
                     {
@@ -1624,7 +1625,7 @@ namespace DataServer.Device
                 logger.Fatal(e, "Exception in storing method");
             }
         }
-        private void RetrieveMethod(ref Packet p)
+        internal void RetrieveMethod(ref Packet p)
         {
             try
             {
