@@ -151,21 +151,14 @@ namespace CyvaLix
         }
 
         /// <summary>
-        /// True when the database has the table; the name is compared without regard to case.
+        /// DatabaseHasTable, with a failing lookup (or no connection) logged and taken as false.
         /// </summary>
         private static bool ExistsTable(string table, SQLiteConnection connection)
         {
             bool exists = false;
             try
             {
-                using (SQLiteCommand command = new SQLiteCommand("SELECT name FROM sqlite_master WHERE type = 'table' AND upper(name) = upper(@table)", connection))
-                {
-                    command.Parameters.AddWithValue("@table", table);
-                    using (SQLiteDataReader reader = command.ExecuteReader())
-                    {
-                        exists = reader.HasRows;
-                    }
-                }
+                exists = DatabaseHasTable(connection, table);
             }
             catch (Exception e)
             {

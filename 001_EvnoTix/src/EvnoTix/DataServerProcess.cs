@@ -192,8 +192,7 @@ namespace EvnoTix
             using (TProtocol protocol = new TBinaryProtocol(transport))
             {
                 info.Write(protocol);
-                // 0x5551: the DataServer's update packet (UPDATE_PACKET)
-                Packet packet = new Packet { Id = 0x5551, Data = memory.ToArray() };
+                Packet packet = new Packet { Id = (int)DataServer.PacketID.UPDATE_PACKET, Data = memory.ToArray() };
                 return Call("WritePacket", client => client.WritePacket(packet));
             }
         }
