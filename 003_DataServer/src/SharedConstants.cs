@@ -67,12 +67,12 @@ namespace Shared
 
         static SharedConstants()
         {
-            MAP_PACKETID_SIZE[0x65] = 32;     // PEXE
-            MAP_PACKETID_SIZE[0x7A] = 32;     // PEXEND
-            MAP_PACKETID_SIZE[0x6F] = 16;     // OFF_DATA
-            MAP_PACKETID_SIZE[0x74] = 16;     // PRE_DATA
-            MAP_PACKETID_SIZE[0x79] = 3;      // ADC12_RESPONSE
-            MAP_PACKETID_SIZE[0x67] = 12;     // ADC12_RESULT
+            MAP_PACKETID_SIZE[(int)DataServer.PacketID.PEXE] = 32;
+            MAP_PACKETID_SIZE[(int)DataServer.PacketID.PEXEND] = 32;
+            MAP_PACKETID_SIZE[(int)DataServer.PacketID.OFF_DATA] = 16;
+            MAP_PACKETID_SIZE[(int)DataServer.PacketID.PRE_DATA] = 16;
+            MAP_PACKETID_SIZE[(int)DataServer.PacketID.ADC12_RESPONSE] = 3;
+            MAP_PACKETID_SIZE[(int)DataServer.PacketID.ADC12_RESULT] = 12;
             MAP_PACKETID_SIZE[DATA_RECORD] = 16;
             MAP_PACKETID_SIZE[FLOAT_RECORD] = 32;
             MAP_PACKETID_SIZE[IDLE_RECORD] = 16;

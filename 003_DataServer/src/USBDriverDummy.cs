@@ -57,11 +57,6 @@ namespace DataServer
             get { return open; }
         }
 
-        public FTDI.FT_STATUS Open(uint index)
-        {
-            return Open(index.ToString());
-        }
-
         public FTDI.FT_STATUS Open(string serialnumber)
         {
             serial = serialnumber ?? "";

@@ -12,7 +12,6 @@ namespace DataServer
     {
         bool IsOpen { get; }
 
-        FTDI.FT_STATUS Open(uint index);
         FTDI.FT_STATUS Open(string serialnumber);
         FTDI.FT_STATUS Close();
         FTDI.FT_STATUS GetModemStatus(ref byte ModemStatus);

@@ -159,12 +159,8 @@ namespace LibUsbDotNet.Descriptors
 
 namespace LibUsbDotNet.LibUsb
 {
-    /// <summary>A device opened through libusb-1.0; only devices in the registry are opened.</summary>
-    public abstract class LibUsbDevice : UsbDevice, IUsbDevice
+    /// <summary>A device opened through libusb-1.0; it also makes this namespace visible to other assemblies.</summary>
+    public abstract class LibUsbDevice : UsbDevice
     {
-        public abstract bool SetConfiguration(byte config);
-        public abstract bool ClaimInterface(int interfaceID);
-        public abstract bool SetAltInterface(int alternateID);
-        public abstract bool ReleaseInterface(int interfaceID);
     }
 }

@@ -13,8 +13,6 @@ namespace Thrift.Protocol
         private const uint Version1 = 0x80010000;
         private const uint VersionMask = 0xffff0000;
 
-        private readonly bool strictRead = false;
-        private readonly bool strictWrite = true;
         private readonly byte[] buf = new byte[8];
 
         public TBinaryProtocol(TTransport trans) : base(trans)
@@ -23,18 +21,9 @@ namespace Thrift.Protocol
 
         public override void WriteMessageBegin(TMessage message)
         {
-            if (strictWrite)
-            {
-                WriteI32((int)(Version1 | (uint)message.Type));
-                WriteString(message.Name);
-                WriteI32(message.SeqID);
-            }
-            else
-            {
-                WriteString(message.Name);
-                WriteByte((sbyte)message.Type);
-                WriteI32(message.SeqID);
-            }
+            WriteI32((int)(Version1 | (uint)message.Type));
+            WriteString(message.Name);
+            WriteI32(message.SeqID);
         }
 
         public override void WriteFieldBegin(TField field)
@@ -59,12 +48,6 @@ namespace Thrift.Protocol
         {
             WriteByte((sbyte)list.ElementType);
             WriteI32(list.Count);
-        }
-
-        public override void WriteSetBegin(TSet set)
-        {
-            WriteByte((sbyte)set.ElementType);
-            WriteI32(set.Count);
         }
 
         public override void WriteBool(bool b)
@@ -115,10 +98,6 @@ namespace Thrift.Protocol
                 }
                 string name = ReadString();
                 return new TMessage(name, (TMessageType)(size & 0xff), ReadI32());
-            }
-            if (strictRead)
-            {
-                throw new TProtocolException(TProtocolException.BAD_VERSION, "Missing version in ReadMessageBegin");
             }
             string oldName = System.Text.Encoding.UTF8.GetString(ReadBytes(size));
             TMessageType type = (TMessageType)ReadByte();

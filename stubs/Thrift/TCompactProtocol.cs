@@ -99,11 +99,6 @@ namespace Thrift.Protocol
             WriteCollectionBegin(list.ElementType, list.Count);
         }
 
-        public override void WriteSetBegin(TSet set)
-        {
-            WriteCollectionBegin(set.ElementType, set.Count);
-        }
-
         private void WriteCollectionBegin(TType elementType, int count)
         {
             if (count <= 14)

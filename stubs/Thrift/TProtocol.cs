@@ -61,8 +61,6 @@ namespace Thrift.Protocol
         public virtual void WriteMapEnd() { }
         public abstract void WriteListBegin(TList list);
         public virtual void WriteListEnd() { }
-        public abstract void WriteSetBegin(TSet set);
-        public virtual void WriteSetEnd() { }
         public abstract void WriteBool(bool b);
         public abstract void WriteByte(sbyte b);
         public abstract void WriteI16(short i16);

@@ -51,11 +51,6 @@ namespace Thrift.Transport
             return got;
         }
 
-        public void Write(byte[] buf)
-        {
-            Write(buf, 0, buf.Length);
-        }
-
         public abstract void Write(byte[] buf, int off, int len);
 
         public virtual void Flush()

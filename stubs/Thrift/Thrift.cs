@@ -6,10 +6,6 @@ namespace Thrift
 {
     public class TException : Exception
     {
-        public TException()
-        {
-        }
-
         public TException(string message, Exception inner = null) : base(message, inner)
         {
         }
@@ -40,10 +36,6 @@ namespace Thrift
         }
 
         public ExceptionType Type { get; private set; }
-
-        public TApplicationException()
-        {
-        }
 
         public TApplicationException(ExceptionType type, string message = null) : base(message)
         {

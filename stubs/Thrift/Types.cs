@@ -116,12 +116,9 @@ namespace Thrift.Protocol
 
     public class TProtocolException : TException
     {
-        public const int UNKNOWN = 0;
         public const int INVALID_DATA = 1;
         public const int NEGATIVE_SIZE = 2;
-        public const int SIZE_LIMIT = 3;
         public const int BAD_VERSION = 4;
-        public const int NOT_IMPLEMENTED = 5;
         public const int DEPTH_LIMIT = 6;
 
         private readonly int type;
