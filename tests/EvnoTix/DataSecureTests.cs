@@ -224,7 +224,7 @@ namespace EvnoTix.Tests
                 try
                 {
                     return (raw = Directory.GetFiles(Path.Combine(Measurements, "active"), "DataServer_A1235_*.raw.sqlite").FirstOrDefault()) != null
-                        && Rows(raw, "SELECT id FROM measurement WHERE id = 65535").Count == 1;
+                        && global::Tests.DataServer.MeasurementJobTests.Rows(raw, "SELECT id FROM measurement WHERE id = 65535").Count == 1;
                 }
                 catch (SQLiteException)
                 {
@@ -292,10 +292,10 @@ namespace EvnoTix.Tests
             List<Packet> stream = ReadUntil(port, 0x4C43);
             Packet dataFile = stream.Single(p => p.Id == 0x4446);
             string idf = Measurements + "/" + Encoding.ASCII.GetString(dataFile.Data, 4, dataFile.Data.Length - 4);
-            List<object[]> points = Rows(idf, "SELECT x, y FROM point ORDER BY point_id");
+            List<object[]> points = global::Tests.DataServer.MeasurementJobTests.Rows(idf, "SELECT x, y FROM point ORDER BY point_id");
             Assert.Equal(new[] { 0.1, 0.2, 0.3 }, points.Select(p => Math.Round((double)p[0], 6)));
             Assert.All(points, p => Assert.Equal((double)p[0] / 10000, (double)p[1], 9));
-            Assert.Equal(new object[] { "DS-A", "1.60" }, Rows(idf, "SELECT value FROM metadata WHERE key IN ('DataSecure', 'DataSecureVers') ORDER BY key").Select(r => r[0]));
+            Assert.Equal(new object[] { "DS-A", "1.60" }, global::Tests.DataServer.MeasurementJobTests.Rows(idf, "SELECT value FROM metadata WHERE key IN ('DataSecure', 'DataSecureVers') ORDER BY key").Select(r => r[0]));
 
             Assert.Equal(RESULT.OK, DataServer(port, c => c.UploadFile("A1234_notes.txt", Encoding.ASCII.GetBytes("cell 4"))));
             Assert.Equal("cell 4", File.ReadAllText(Path.Combine(box.Files, "A1234_notes.txt")));
@@ -397,26 +397,6 @@ namespace EvnoTix.Tests
                 return packets.Any(p => p.Id == id);
             });
             return packets;
-        }
-
-        private static List<object[]> Rows(string file, string sql)
-        {
-            var rows = new List<object[]>();
-            using (var connection = new SQLiteConnection("Data Source=" + file + ";Read Only=True"))
-            using (var command = new SQLiteCommand(sql, connection))
-            {
-                connection.Open();
-                using (var reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        var row = new object[reader.FieldCount];
-                        reader.GetValues(row);
-                        rows.Add(row);
-                    }
-                }
-            }
-            return rows;
         }
 
         internal static void Poll(Func<bool> done)
