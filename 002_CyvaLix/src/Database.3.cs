@@ -192,9 +192,6 @@ namespace CyvaLix
                         // from StartPage to EndPage.
                         GetStartEndRowsForPage(conn, measurementId, EndPage, RowsPerPage, out int newstart, out end);
                     }
-                    // count becomes the capacity passed on. At most RowsPerPage rows are copied
-                    // into data, whatever the number of pages spanned.
-                    count = (int) RowsPerPage;
                     success = GetPointUnpagedData(dBHash, measurementId, start, end, data, ref count);
                 }
             }
@@ -247,7 +244,6 @@ namespace CyvaLix
                     if (StartPoint == firstData)
                     {
                         includeStartPoint = false;
-                        StartPoint -= 1;
                     }
 
                     // rel_time is t minus the previous row's t. LAG defaults to 0, and the window
@@ -597,7 +593,7 @@ namespace CyvaLix
                         // a key even if it has no fit entries.
                         for (int j = 1; j <= Convert.ToInt32(ret); ++j)
                         {
-                            object ol = RunQuery(conn, "SELECT v FROM analysis_data WHERE k=\"Fit\"");
+                            object ol = RunQuery(conn, String.Format("SELECT v FROM analysis_data WHERE k=\"Fit\" AND analysis_id={0}", j));
                             FitData.Add(j, new List<FitParData>());
                             for (int i = 1; i <= Convert.ToInt32(ol); ++i)
                             {

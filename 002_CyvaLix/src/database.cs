@@ -67,9 +67,9 @@ namespace CyvaLix
                 SQLiteConnection dbConnection = GetConnection(dbHash);
                 if (dbConnection != null)
                 {
-                    // Cycle and measurementpart id reach each analog row through its point row.
+                    // Cycle and level reach each analog row through its point row.
                     // The column order here must match the reader indexes 0 to 5 below.
-                    string myReadQuery = string.Format("SELECT analog.point_id, measurementpart.cycle, measurementpart.measurementpart_id, analog.channel, analog.e, point.x FROM analog LEFT OUTER JOIN point ON analog.point_id = point.point_id LEFT OUTER JOIN measurementpart ON measurementpart.measurementpart_id = point.measurementpart_id WHERE analog.Point_Id >= {0} and analog.Point_Id <= {1}", PointS, PointE);
+                    string myReadQuery = string.Format("SELECT analog.point_id, measurementpart.cycle, measurementpart.level, analog.channel, analog.e, point.x FROM analog LEFT OUTER JOIN point ON analog.point_id = point.point_id LEFT OUTER JOIN measurementpart ON measurementpart.measurementpart_id = point.measurementpart_id WHERE analog.Point_Id >= {0} and analog.Point_Id <= {1}", PointS, PointE);
                     using (SQLiteCommand myReadCommand = new SQLiteCommand(myReadQuery, dbConnection))
                     {
                         using (SQLiteDataReader myReadReader = myReadCommand.ExecuteReader())
@@ -82,8 +82,6 @@ namespace CyvaLix
                             {
                                 unmanagedArray[length].pointid = myReadReader.GetInt32(0);
                                 unmanagedArray[length].cycle = myReadReader.GetInt32(1);
-                                // The level field is filled from measurementpart_id, column 2 of
-                                // the query.
                                 unmanagedArray[length].level = myReadReader.GetInt32(2);
                                 unmanagedArray[length].channel = myReadReader.GetInt32(3);
                                 unmanagedArray[length].E = myReadReader.GetDouble(4);
@@ -537,6 +535,7 @@ namespace CyvaLix
                             valV = string.Empty;
                             while (my_reader.Read())
                             {
+                                if (my_reader.IsDBNull(0)) continue; // a type 5 analysis without data
                                 valK = valK + my_reader.GetString(0);
                                 valK = valK + ";";
                                 valV = valV + my_reader.GetString(1);

@@ -119,7 +119,7 @@ namespace CyvaLixTests
                 Assert.Equal(TestDb.R0 + TestDb.R1 / (1 + Math.Pow(2 * Math.PI * 0.1 * 1e-3, 2)), fra[12].Val, 9);
 
                 var page = new PointPagedData[2];
-                int count = 0;
+                int count = page.Length;
                 Assert.True(GetPointPagedData(h, 1, 2, 2, 2, page, ref count));
                 Assert.Equal(2, count);
                 PointPagedData p = page[1];
@@ -200,6 +200,24 @@ namespace CyvaLixTests
         }
 
         [Fact]
+        public void AnalysesReadOnlyTheirOwnRows()
+        {
+            using (var db = new TestDb())
+            {
+                int h = db.Hash;
+                Assert.True(AnalysisDataWrite(h, true, 1, "Fit;Fit.Par[1];Fit.Value[1];Fit.Unit[1];Fit.Par[2];Fit.Value[2];Fit.Unit[2]", "2;R0;10;Ohm;R1;100;Ohm"));
+                Assert.True(AnalysisDataWrite(h, true, 2, "Fit;Fit.Par[1];Fit.Value[1];Fit.Unit[1]", "1;L;0.002;H"));
+                Assert.Equal(new[] { 2, 1 }, GetFitParData(h).Values.Select(x => x.Count));
+
+                // A type 5 analysis without data still joins as one row with a NULL key.
+                db.Exec("INSERT INTO analysis VALUES (1,1,'peaks',5),(2,1,'none',5); INSERT INTO analysis_data VALUES (1,'Ip','1e-3'),(1,'Ep','0.25')");
+                string k = "", v = "";
+                Assert.True(AnalysisPeakRead(h, 1, ref k, ref v));
+                Assert.Equal("Ep;Ip|0.25;1e-3", k + "|" + v);
+            }
+        }
+
+        [Fact]
         public void Job7_DrtThroughTheTool()
         {
             using (var db = new TestDb())
@@ -273,6 +291,27 @@ namespace CyvaLixTests
                 int count = 1;
                 Assert.True(GetPointUnpagedData(db.Hash, 1, 1, 4, new PointPagedData[1], ref count));
                 Assert.Equal(1, count);
+            }
+        }
+
+        [Fact]
+        public void PointAndAnalogReadsKeepRangeCapacityAndLevel()
+        {
+            using (var db = new TestDb())
+            {
+                db.Exec("UPDATE measurementpart SET level = 3 WHERE measurementpart_id = 1");
+                var analog = new GarteniaAnalogData[2];
+                Assert.True(AnalogDataRead(db.Hash, 1, 1, analog, 2));
+                Assert.Equal(new[] { 3, 3 }, analog.Select(a => a.level));
+
+                // Measurement 2 starts at point 5; measurement 1 keeps its first point.
+                var page = new PointPagedData[4];
+                int count = 4;
+                Assert.True(GetPointUnpagedData(db.Hash, 2, 5, 6, page, ref count));
+                Assert.Equal(new[] { 5u, 6u }, page.Take(count).Select(p => p.PointID));
+                count = 4;
+                Assert.True(GetPointPagedData(db.Hash, 1, 1, 2, 2, page, ref count));
+                Assert.Equal(new[] { 1u, 2u, 3u, 4u }, page.Take(count).Select(p => p.PointID));
             }
         }
 
