@@ -3,6 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Data.SQLite;
 using System.Diagnostics;
@@ -106,7 +107,7 @@ ON CONFLICT(file, measurement_id) DO UPDATE SET start_time=@start_time, end_time
                     try
                     {
                         // after syncing a db a renamed event is triggered.
-                        string shortFileName = e.FullPath.Replace(DataServer.Config.MeasurementsPath, "");
+                        string shortFileName = RelativeName(e.FullPath);
                         AddMeasurement(e.FullPath, shortFileName, dbConnection, tra);
                         tra.Commit();
                     }
@@ -216,7 +217,7 @@ ON CONFLICT(file, measurement_id) DO UPDATE SET start_time=@start_time, end_time
                 sw.Restart();
                 // get files on disk
                 string[] dbFiles = System.IO.Directory.GetFiles(DataServer.Config.MeasurementsPath, "*." + DataServer.Config.PostFixProcessedDataDB, System.IO.SearchOption.AllDirectories);
-                HashSet<string> filesOnDisk = new HashSet<string>(dbFiles);
+                HashSet<string> filesOnDisk = new HashSet<string>(dbFiles.Select(RelativeName));
                 sw.Stop();
 
                 // remove files from the db that are no longer on disk
@@ -224,9 +225,9 @@ ON CONFLICT(file, measurement_id) DO UPDATE SET start_time=@start_time, end_time
                 var sqlDelete = new ConcurrentBag<string>();
                 Parallel.ForEach(filesInDB, f =>
                 {
-                    // Keys are relative, so the measurements folder is put back in front before
-                    // comparing with the full paths returned by GetFiles.
-                    if (!filesOnDisk.Contains(DataServer.Config.MeasurementsPath + f.Key))
+                    // Keys are relative, so they are compared with the relative names of the files
+                    // on disk.
+                    if (!filesOnDisk.Contains(f.Key))
                     {
                         logger.Warn("{0} no longer exists, remove it from the index db", f.Key);
 
@@ -259,10 +260,9 @@ ON CONFLICT(file, measurement_id) DO UPDATE SET start_time=@start_time, end_time
                         // file is caught inside AddMeasurement and does not stop the others.
                         Parallel.ForEach(dbFiles, (db) =>
                         {
-                            // MeasurementsPath is stripped to give a key relative to the folder,
-                            // matching the keys built from path and file above, e.g. "P1\run.db"
-                            // for a file in the P1 subfolder.
-                            string shortFileName = db.Replace(DataServer.Config.MeasurementsPath, "");
+                            // The key relative to the folder matches the keys built from path and
+                            // file above, e.g. "P1\run.db" for a file in the P1 subfolder.
+                            string shortFileName = RelativeName(db);
                             // A file is skipped only when it is in the index and every measurement
                             // has a non-empty start time; otherwise AddMeasurement runs again and
                             // the upsert refreshes times, size and title.
@@ -331,10 +331,11 @@ ON CONFLICT(file, measurement_id) DO UPDATE SET start_time=@start_time, end_time
                                     string op = data.op;
                                     string project = data.project;
                                     string file = shortFileName;
-                                    // A relative name such as "A\B\x.db" gives file "x.db" and
-                                    // path and project "A\B"; the project stored in the file is
-                                    // only used for files in the root folder.
-                                    string[] tokens = shortFileName.Split('\\');
+                                    // A relative name such as "A\B\x.db" (or "A/B/x.db") gives file
+                                    // "x.db" and path and project "A\B" (joined with the system's
+                                    // separator); the project stored in the file is only used for
+                                    // files in the root folder.
+                                    string[] tokens = shortFileName.Split('\\', '/');
                                     int Length = tokens.GetLength(0);
                                     string db_path = "";
                                     if (Length > 1)
@@ -385,6 +386,16 @@ ON CONFLICT(file, measurement_id) DO UPDATE SET start_time=@start_time, end_time
             }
         }
 
+        /// <summary>
+        /// The file's name relative to the measurements folder, e.g. "P1\run.db". Both paths are
+        /// made full first: under Mono the paths of GetFiles and the watchers have '/' separators
+        /// where MeasurementsPath has backslashes.
+        /// </summary>
+        private static string RelativeName(string path)
+        {
+            return Path.GetFullPath(path).Substring(Path.GetFullPath(DataServer.Config.MeasurementsPath).Length);
+        }
+
         public void UpdateFileStruct(bool RootOnly)
         {
             SQLiteConnection dbConnection = OpenIndexDB();
@@ -399,7 +410,7 @@ ON CONFLICT(file, measurement_id) DO UPDATE SET start_time=@start_time, end_time
                 {
                     Parallel.ForEach(dbFiles, (db) =>
                     {
-                        string shortFileName = db.Replace(DataServer.Config.MeasurementsPath, "");
+                        string shortFileName = RelativeName(db);
                         UpdateFileStructFile(db, shortFileName, dbConnection, tra);
                     });
                 }

@@ -143,15 +143,15 @@ namespace EvnoTix
             {
                 MethodInvoker showInvoker = () =>
                 {
-                    form.Visible = show;
                     form.ShowInTaskbar = show;
+                    form.Visible = show;
                 };
                 form.Invoke(showInvoker);
             }
             else
             {
-                form.Visible = show;
                 form.ShowInTaskbar = show;
+                form.Visible = show;
             }
 
         }

@@ -48,6 +48,7 @@ namespace EvnoTix
             if (Start())
             {
                 SendUSBDeviceSettings(settings);
+                SendDisplaySerial();
             }
         }
 
@@ -61,6 +62,7 @@ namespace EvnoTix
             if (Start())
             {
                 SendDataSecureDeviceSettings(settings);
+                SendDisplaySerial();
             }
         }
 
@@ -164,6 +166,17 @@ namespace EvnoTix
         }
 
         /// <summary>
+        /// Gives a DataServer that has its settings the device's display name, when it has one.
+        /// </summary>
+        private void SendDisplaySerial()
+        {
+            if (!string.IsNullOrEmpty(DeviceInfo.DisplaySerialNumber))
+            {
+                SendDeviceDisplaySerial(DeviceInfo.DisplaySerialNumber);
+            }
+        }
+
+        /// <summary>
         /// Loads a stored file into the DataServer under the given project and file appendix.
         /// </summary>
         public RESULT LoadFile(string filename, string project, string appendix)
@@ -232,6 +245,7 @@ namespace EvnoTix
                 return false;
             }
             RESULT result = DataSecureDevice ? SendDataSecureDeviceSettings(dataSecureSettings) : SendUSBDeviceSettings(usbSettings);
+            SendDisplaySerial();
             return result == RESULT.OK;
         }
     }
