@@ -303,6 +303,47 @@ namespace EvnoTix.Tests
         }
 
         [Fact]
+        public void LoadFileReplaysTheBoxRecordOfAMeasurement()
+        {
+            int port = Port("A1234");
+            Assert.Equal(RESULT.OK, DataServer(port, c => c.Disconnect(DisconnectOptions.ABORT)));
+            Assert.Equal(RESULT.OK, DataServer(port, c => c.Connect()));
+            string record = Path.GetFileName(Path.ChangeExtension(Directory.GetFiles(box.Files, "A1234_*.active").Single(), ".log"));
+            Start(port);
+            string measured = Idf(ReadUntil(port, 0x4C43));
+            Assert.Equal(RESULT.OK, DataServer(port, c => c.Disconnect(DisconnectOptions.ABORT)));
+            Poll(() => manager.Call(c => c.GetFiles(DataSecureFixture.Serial)).Contains(record));
+
+            DeviceInfo loader = manager.Call(c => c.LoadFile(DataSecureFixture.Serial, record, "Replayed", "again"));
+            try
+            {
+                List<Packet> replay = ReadUntil(loader.DataServerPort, 0x4C43);
+                Assert.Equal(new[] { 0x4C40, 0x64, 0xFFFF, 0x4C43 }, replay.Select(p => p.Id).Where(new[] { 0x4C40, 0x64, 0xFFFF, 0x4C43 }.Contains).Distinct());
+                string replayed = Idf(replay);
+                Assert.Matches("/Replayed/DataServer_temp_[-0-9_]+_again\\.idf\\.sqlite$", replayed);
+                Func<string, List<object[]>> points = idf => global::Tests.DataServer.MeasurementJobTests.Rows(idf, "SELECT t, x, y FROM point ORDER BY point_id");
+                Assert.Equal(3, points(measured).Count);
+                Assert.Equal(points(measured), points(replayed));
+
+                Assert.Equal(RESULT.FAILED, DataServer(loader.DataServerPort, c => c.LoadFile("A1234_none.log")));
+            }
+            finally
+            {
+                DataServer(loader.DataServerPort, c => c.Disconnect(DisconnectOptions.TERMINATE));
+                if (Directory.Exists(Path.Combine(Measurements, "Replayed")))
+                    Directory.Delete(Path.Combine(Measurements, "Replayed"), true);
+                File.Delete(Path.Combine(Measurements, "active", record));
+            }
+        }
+
+        /// <summary>The processed file (idf) that a measurement's stream names.</summary>
+        private static string Idf(List<Packet> stream)
+        {
+            Packet dataFile = stream.Single(p => p.Id == 0x4446);
+            return Measurements + "/" + Encoding.ASCII.GetString(dataFile.Data, 4, dataFile.Data.Length - 4);
+        }
+
+        [Fact]
         public void RemoveDataSecureShutsItsDataServersDownAndTellsTheClients()
         {
             var client = new ClientDouble();

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using NLog;
 using Shared;
 using ThriftDataServer;
@@ -14,7 +17,8 @@ namespace DataServer.Device
     /// An instrument in a DataSecure box, reached over TCP at the box's IP and the instrument's
     /// port, with the same packet framing as over USB. The box boots the instrument, so there are
     /// no modem lines and no console: connecting is the handshake, the device record and the
-    /// calibration, as for the libusb device. Files go to the box over FTP.
+    /// calibration, as for the libusb device. Files go to the box over FTP; a record of a link that
+    /// the box keeps is fetched from it and replayed (LoadFile).
     /// </summary>
     internal class DeviceDataSecure : DeviceBase
     {
@@ -23,7 +27,8 @@ namespace DataServer.Device
 
         private DataSecureDeviceSettings settings;
         private TcpClient client;
-        private NetworkStream stream;
+        private Stream stream;          // the box's socket, or a replayed record's instrument bytes
+        private volatile int replayEnd; // of those bytes, how many the reading thread may take
         private bool PreviousDSR;
 
         public DeviceDataSecure(DataSecureDeviceSettings settings)
@@ -202,6 +207,11 @@ namespace DataServer.Device
 
         public override RESULT Write(byte[] data)
         {
+            if (FileFromDs)
+            {
+                // a replayed record has no instrument to write to
+                return RESULT.OK;
+            }
             try
             {
                 stream.Write(data, 0, data.Length);
@@ -218,7 +228,7 @@ namespace DataServer.Device
         {
             try
             {
-                return stream.Read(buffer, offset, Math.Min(size, client.Available));
+                return stream.Read(buffer, offset, Math.Min(size, Available()));
             }
             catch (Exception e)
             {
@@ -242,19 +252,28 @@ namespace DataServer.Device
 
         internal override bool CanRead()
         {
-            return client != null && client.Connected;
+            return client != null ? client.Connected : stream != null;
         }
 
         internal override bool DataAvailable()
         {
             try
             {
-                return client != null && client.Available > 0;
+                return Available() > 0;
             }
             catch (Exception)
             {
                 return false;
             }
+        }
+
+        private int Available()
+        {
+            if (client != null)
+            {
+                return client.Available;
+            }
+            return stream == null ? 0 : replayEnd - (int)stream.Position;
         }
 
         /// <summary>
@@ -295,6 +314,82 @@ namespace DataServer.Device
                 logger.Error(e, "Failed to upload {0}", filename);
                 return RESULT.FAILED;
             }
+        }
+
+        /// <summary>
+        /// A name the box lists (a record of an instrument link, see the box's stand-in) is fetched
+        /// over FTP into the active folder and replayed as a live link: the instrument's bytes go
+        /// through the reading and storing threads, and the host's packets in the record (the method,
+        /// the start) through WritePacket, each once all that came before it is read. The
+        /// DataServer's own files load as on any device.
+        /// </summary>
+        public override RESULT LoadFile(string filename)
+        {
+            if (filename.StartsWith(Config.MeasurementFilePrefix) || filename.StartsWith(Config.TestFilePrefix))
+            {
+                return base.LoadFile(filename);
+            }
+            byte[] record;
+            try
+            {
+                var request = (FtpWebRequest)WebRequest.Create(new Uri(string.Format("ftp://{0}:{1}/{2}", settings.IP, settings.FtpPort, Uri.EscapeDataString(filename))));
+                request.Method = WebRequestMethods.Ftp.DownloadFile;
+                request.Credentials = new NetworkCredential(settings.FtpUser, settings.FtpPassword);
+                using (var response = (FtpWebResponse)request.GetResponse())
+                using (var memory = new MemoryStream())
+                {
+                    response.GetResponseStream().CopyTo(memory);
+                    record = memory.ToArray();
+                }
+                File.WriteAllBytes(Config.ActiveMeasurementsPath + Path.GetFileName(filename), record);
+            }
+            catch (Exception e)
+            {
+                logger.Error(e, "Failed to fetch {0}", filename);
+                return RESULT.FAILED;
+            }
+            FileFromDs = true;
+            Task.Factory.StartNew(() => Replay(record));
+            return RESULT.OK;
+        }
+
+        /// <summary>
+        /// Entries of a record: a kind byte, a 4-byte little-endian length and that many bytes; 'I'
+        /// bytes from the instrument, 'H' a host packet ([id: 2 bytes little-endian][data]).
+        /// </summary>
+        private void Replay(byte[] record)
+        {
+            var instrument = new MemoryStream();
+            var host = new List<KeyValuePair<int, Packet>>();   // with the instrument bytes before it
+            for (int i = 0, length; i + 5 <= record.Length; i += 5 + length)
+            {
+                length = BitConverter.ToInt32(record, i + 1);
+                if (record[i] == 'I')
+                {
+                    instrument.Write(record, i + 5, length);
+                }
+                else
+                {
+                    host.Add(new KeyValuePair<int, Packet>((int)instrument.Length,
+                        new Packet { Id = BitConverter.ToUInt16(record, i + 5), Data = record.Skip(i + 7).Take(length - 2).ToArray() }));
+                }
+            }
+            replayEnd = 0;
+            stream = new MemoryStream(instrument.ToArray(), false);
+            base.Connect();
+            StartReadFromDeviceThread();
+            StartWriteToStorageThread(true);
+            Storage = writeThread.GetStorage();
+            foreach (var packet in host)
+            {
+                replayEnd = packet.Key;
+                while (DataAvailable() || readThread.packetBuffer.Count > 0)
+                {
+                    Thread.Sleep(1);
+                }
+                WritePacket(packet.Value);
+            }
+            replayEnd = (int)instrument.Length;
         }
     }
 }
