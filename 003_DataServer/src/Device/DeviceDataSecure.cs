@@ -288,6 +288,15 @@ namespace DataServer.Device
             return RESULT.OK;
         }
 
+        /// <summary>A request for a file in the box's file folder.</summary>
+        private FtpWebRequest FtpRequest(string filename, string method)
+        {
+            var request = (FtpWebRequest)WebRequest.Create(new Uri(string.Format("ftp://{0}:{1}/{2}", settings.IP, settings.FtpPort, Uri.EscapeDataString(filename))));
+            request.Method = method;
+            request.Credentials = new NetworkCredential(settings.FtpUser, settings.FtpPassword);
+            return request;
+        }
+
         /// <summary>
         /// Stores the file in the box's file folder over FTP.
         /// </summary>
@@ -295,9 +304,7 @@ namespace DataServer.Device
         {
             try
             {
-                var request = (FtpWebRequest)WebRequest.Create(new Uri(string.Format("ftp://{0}:{1}/{2}", settings.IP, settings.FtpPort, Uri.EscapeDataString(filename))));
-                request.Method = WebRequestMethods.Ftp.UploadFile;
-                request.Credentials = new NetworkCredential(settings.FtpUser, settings.FtpPassword);
+                FtpWebRequest request = FtpRequest(filename, WebRequestMethods.Ftp.UploadFile);
                 request.ContentLength = data.Length;
                 using (Stream requestStream = request.GetRequestStream())
                 {
@@ -332,10 +339,7 @@ namespace DataServer.Device
             byte[] record;
             try
             {
-                var request = (FtpWebRequest)WebRequest.Create(new Uri(string.Format("ftp://{0}:{1}/{2}", settings.IP, settings.FtpPort, Uri.EscapeDataString(filename))));
-                request.Method = WebRequestMethods.Ftp.DownloadFile;
-                request.Credentials = new NetworkCredential(settings.FtpUser, settings.FtpPassword);
-                using (var response = (FtpWebResponse)request.GetResponse())
+                using (var response = (FtpWebResponse)FtpRequest(filename, WebRequestMethods.Ftp.DownloadFile).GetResponse())
                 using (var memory = new MemoryStream())
                 {
                     response.GetResponseStream().CopyTo(memory);
