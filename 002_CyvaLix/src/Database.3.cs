@@ -493,8 +493,7 @@ namespace CyvaLix
         [DllExport]
         public static bool GetCyclesInMeasurement(int DbHash, int measuremenId, ref uint cycles)
         {
-            return true;
-
+            return GetNumberOfCycles(DbHash, measuremenId, ref cycles);
         }
 
         [DllExport]

@@ -54,6 +54,8 @@ namespace CyvaLixTests
                 uint n = 0, m = 0;
                 Assert.True(GetNumberOfMeasurementParts(h, 1, ref n)); Assert.Equal(2u, n);
                 Assert.True(GetNumberOfCycles(h, 1, ref n)); Assert.Equal(2u, n);
+                n = 12345;
+                Assert.True(GetCyclesInMeasurement(h, 1, ref n)); Assert.Equal(2u, n);
                 Assert.True(GetNumberOfUserCycles(h, 1, ref n)); Assert.Equal(1u, n);
                 Assert.True(GetNumberOfTotalCycles(h, 1, ref n)); Assert.Equal(3u, n);
                 Assert.True(GetNumberOfTasks(h, 1, ref n)); Assert.Equal(2u, n);

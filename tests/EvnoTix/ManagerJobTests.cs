@@ -589,12 +589,18 @@ namespace EvnoTix.Tests
         }
 
         [Fact]
-        public void GetDriverInfoAnswersWithAnErrorWhereWmiIsMissing()
+        public void GetDriverInfoAnswersFromTheDriversThisMachineHas()
         {
-            // Under Mono System.Management throws NotImplementedException: the client gets an
-            // application error, and the manager goes on serving.
-            Assert.Throws<TApplicationException>(() => manager.Call(c => c.GetDriverInfo("ftdibus")));
-            Assert.Equal(DataServer.Config.MeasurementsPath, manager.Call(c => c.GetMeasurementPath()));
+            // WMI's stand-in lists the kernel modules; names match without regard to case.
+            string module = Path.GetFileName(Directory.GetDirectories("/sys/module").First());
+            DriverInfo found = manager.Call(c => c.GetDriverInfo(module.ToUpperInvariant()));
+            Assert.True(found.Installed);
+            Assert.Contains(found.Properties, p => p.Name == "Name" && p.Value == module);
+
+            DriverInfo missing = manager.Call(c => c.GetDriverInfo("FTDIBUS"));
+            Assert.False(missing.Installed);
+            Assert.Empty(missing.Properties);
+            Assert.False(manager.Call(c => c.GetDriverInfo("")).Installed);
         }
     }
 }
