@@ -891,6 +891,7 @@ namespace EvnoTix
         private void OnGetDevicesEvent(Object source, ElapsedEventArgs e)
         {
             var dataSecureDevices = new ConcurrentBag<string>();
+            bool scanComplete = true;
             if (DataSecures.Count > 0)
             {
                 try
@@ -956,6 +957,7 @@ namespace EvnoTix
                 catch (Exception exc)
                 {
                     logger.Error(exc, "Exception in OnGetDevicesEvent");
+                    scanComplete = false;
                 }
                 // GetDevicesTimer has AutoReset off, so polling continues only because it is
                 // restarted here after every pass. Once DataSecures is empty the timer is not
@@ -966,7 +968,10 @@ namespace EvnoTix
             // This runs even when no data secures remain. The empty bag then removes every
             // data-secure data server, which is how the devices of the last removed data secure
             // are shut down.
-            RemoveDataServersWithoutDevice(dataSecureDevices);
+            if (scanComplete)
+            {
+                RemoveDataServersWithoutDevice(dataSecureDevices);
+            }
 
             UpdateDeviceInfoList();
 
@@ -995,9 +1000,9 @@ namespace EvnoTix
             {
                 // Only one AddDevice task runs at a time. An attach that arrives while a task is
                 // still running only sets AddDevicePending, and the running task rescans once more
-                // at its end. A task that ended Faulted or Canceled is not RanToCompletion, so
-                // after such an end no new AddDevice task is ever started.
-                if ((AddDeviceTask == null) || (AddDeviceTask?.Status == TaskStatus.RanToCompletion))
+                // at its end. A task that ended Faulted or Canceled also counts as finished, so
+                // a later attach starts a new AddDevice task.
+                if ((AddDeviceTask == null) || (AddDeviceTask?.IsCompleted == true))
                 {
                     AddDevicePending = false;
                     AddDeviceTask = Task.Factory.StartNew(() =>
@@ -1116,9 +1121,9 @@ namespace EvnoTix
         private void RemoveDevice(string name)
         {
             // A detach waits until the pending attach scan has finished, so the device is not
-            // removed before it has been added to DataServers by that scan. This busy-waits
-            // forever if AddDeviceTask ended in any state other than RanToCompletion.
-            while (AddDeviceTask != null && AddDeviceTask.Status != TaskStatus.RanToCompletion)
+            // removed before it has been added to DataServers by that scan. Any finished state
+            // of AddDeviceTask ends the wait.
+            while (AddDeviceTask != null && !AddDeviceTask.IsCompleted)
             {
                 System.Threading.Thread.Sleep(100);
             }
