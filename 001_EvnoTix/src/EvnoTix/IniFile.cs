@@ -51,6 +51,7 @@ namespace EvnoTix
                 .Skip(1)
                 // take all lines until we find the next section
                 .TakeWhile(line => !string.IsNullOrEmpty(line) && !line.StartsWith("["))
+                .Where(line => line.Contains("="))
                 // split the line 
                 .Select(line => new
                 {
