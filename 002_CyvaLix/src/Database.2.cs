@@ -533,11 +533,11 @@ namespace CyvaLix
                     using (var reader = new StreamReader(fileDRT))
                     {
                         // Header Result
-                        drt_L = reader.ReadLine();
+                        drt_L = reader.ReadLine() ?? string.Empty;
                         drt_L = drt_L.Replace("L,", string.Empty);
 
                         // Header Result
-                        drt_R = reader.ReadLine();
+                        drt_R = reader.ReadLine() ?? string.Empty;
                         drt_R = drt_R.Replace("R,", string.Empty);
 
                         // Header Result tau, gamma
