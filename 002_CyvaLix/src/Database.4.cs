@@ -599,8 +599,8 @@ namespace CyvaLix
         public static bool GetNumberOfPointsInMeasurementPart(int DbHash, uint measurement, ref uint points)
         {
             logger.ConditionalTrace("> GetNumberOfPointsInMeasurementPart {0}", measurement);
-            string sql = "SELECT count(*) FROM measurementpart";
-            bool ret = ExecuteScalar(DbHash, sql, ref points);
+            string sql = "SELECT count(*) FROM measurementpart WHERE measurement_id=@measurement";
+            bool ret = ExecuteScalar(DbHash, sql, ref points, new SQLiteParameter("@measurement", measurement));
             logger.ConditionalTrace("< GetNumberOfPointsInMeasurementPart {0} np={1}", ret.ToString(), points);
 
             return ret;

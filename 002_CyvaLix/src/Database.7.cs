@@ -71,9 +71,9 @@ namespace CyvaLix
         /// or no row leaves value unchanged and still counts as success; an unknown handle or a
         /// failing query gives false.
         /// </summary>
-        private static bool ExecuteScalar(int dbHash, string sql, ref uint value)
+        private static bool ExecuteScalar(int dbHash, string sql, ref uint value, params SQLiteParameter[] parameters)
         {
-            return ExecuteScalar(GetConnection(dbHash), sql, ref value);
+            return ExecuteScalar(GetConnection(dbHash), sql, ref value, parameters);
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace CyvaLix
             return ExecuteScalar(GetCalcDBConnection(dbHash), sql, ref value);
         }
 
-        private static bool ExecuteScalar(SQLiteConnection connection, string sql, ref uint value)
+        private static bool ExecuteScalar(SQLiteConnection connection, string sql, ref uint value, params SQLiteParameter[] parameters)
         {
             if (connection == null)
             {
@@ -92,7 +92,7 @@ namespace CyvaLix
             }
             try
             {
-                object result = RunQuery(connection, sql);
+                object result = RunQuery(connection, sql, parameters);
                 if (result != null && result != DBNull.Value)
                 {
                     value = Convert.ToUInt32(result, CultureInfo.InvariantCulture);
@@ -109,10 +109,11 @@ namespace CyvaLix
         /// <summary>
         /// First column of the first row: null when there is no row, DBNull when the value is NULL.
         /// </summary>
-        private static object RunQuery(SQLiteConnection connection, string sql)
+        private static object RunQuery(SQLiteConnection connection, string sql, params SQLiteParameter[] parameters)
         {
             using (SQLiteCommand command = new SQLiteCommand(sql, connection))
             {
+                command.Parameters.AddRange(parameters);
                 return command.ExecuteScalar();
             }
         }
