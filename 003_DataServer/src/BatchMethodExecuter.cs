@@ -218,7 +218,7 @@ namespace DataServer {
 
         private void DefineMethod(Dictionary<string, string> properties) {
             foreach (KeyValuePair<string, string> pair in properties) {  }
-                Device.Processor.Config.Method.Parameters = properties;
+                Device.Processor.Config.Method.Parameters = new Dictionary<string, string>(properties);
             Device.Processor.Config.Method.Parameters["_BoostType"] = ((int)Device.Processor.Config.BoostTypeActual).ToString("D");
             Device.Processor.Config.ProcessMethod();
             MT = new Packet() {
@@ -495,7 +495,7 @@ namespace DataServer {
                         Thread.Sleep(sleepTime);
                         if (waitDigin) {
                             doWaitDigin = DateTime.UtcNow < timeOutDigin;
-                            waiting = waiting && (GetDigitalInput_1() == hi);
+                            waiting = waiting && (GetDigitalInput_1() != hi);
                             }
                         if (waitAn1 | waitAn2) {
                             GetAnalogInputs(out float val1, out float val2);
