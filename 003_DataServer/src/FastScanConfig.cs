@@ -72,9 +72,9 @@ namespace DataServer
       private set;
     }
     /// <summary>
-    /// Holds at most 65535 points, so Fnp_dac must stay below that.
+    /// Holds at most 65536 points, so Fnp_dac must not exceed that.
     /// </summary>
-    internal ushort[] FDacData = new ushort[dacmax - 1];
+    internal ushort[] FDacData = new ushort[dacmax];
     internal int FLevels
     {
       get;
@@ -296,9 +296,12 @@ namespace DataServer
         {
           DAC += (ushort)istep;
           FDacData[i] = DAC;
-          i++;
-          DAC += (ushort)istep;
-          FDacData[i] = DAC;
+          if (i + 1 < (np1 + np2 + np3))
+          {
+            i++;
+            DAC += (ushort)istep;
+            FDacData[i] = DAC;
+          }
         }
       }
 
