@@ -62,8 +62,9 @@ namespace DataServer
       catch (Exception ex)
       {
         logger.Error(ex, "Failed to create MT packet");
+        throw;
       }
-      // Conversion still runs if serialisation failed, with MT.Data left unset.
+      // Conversion runs only once serialisation has succeeded.
       M = Device.ConvertMT2M(ref MT);	// Create equivalent M packet for the machine to use with WritePacket
 	  }
 
