@@ -552,8 +552,8 @@ namespace DataServer
 							this.FNaCv = 1 + (int)System.Math.Abs(System.Math.Truncate((vertex1 - this.FE_Start) / this.FE_Step));
 						else
 							this.FNaCv = 2 + (int)System.Math.Abs(System.Math.Truncate((vertex1 - this.FE_Start) / this.FE_Step));
-						this.FNbCv = this.FNaCv + (int)System.Math.Abs(System.Math.Truncate(-(vertex2 - vertex1) / this.FE_Step + 0.001));
-						this.FTotCv = 1 + 2 * (int)System.Math.Abs(System.Math.Truncate(-(vertex2 - vertex1) / this.FE_Step + 0.001));
+						this.FNbCv = this.FNaCv + (int)System.Math.Truncate(System.Math.Abs(-(vertex2 - vertex1) / this.FE_Step) + 0.001);
+						this.FTotCv = 1 + 2 * (int)System.Math.Truncate(System.Math.Abs(-(vertex2 - vertex1) / this.FE_Step) + 0.001);
 					}
 				}
 			}
@@ -810,7 +810,7 @@ namespace DataServer
 				track++;
 				sha = fra_imagintdis * Math.Cos((track / shifttemp)) + fra_imagint * Math.Sin((track / shifttemp));
 			}
-			while (sha >= 0.0);
+			while (sha >= 0.0 && track < 32);
 			do
 			{
 				if (track < 32)
