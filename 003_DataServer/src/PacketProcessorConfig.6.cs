@@ -348,11 +348,11 @@ namespace DataServer
 			}
 			if ((z1 < 0d) && (z2 > 0d))
 			{
-				Ph = 90 + Ph;
+				Ph = 180 - Ph;
 			}
 			if ((z1 < 0d) && (z2 < 0))
 			{
-				Ph = -90 - Ph;
+				Ph = -180 + Ph;
 			}
 			return Ph;
 		}
