@@ -954,7 +954,7 @@ namespace DataServer
                     {
                         if (GetStringParam("Mode") == "FastScan")
                         {
-                            scanproperties.interval_time = Calc_pDacStepTrueFs(GetDoubleParam("E step")) / GetDoubleParam("Scanrate");
+                            scanproperties.interval_time = Calc_pDacStepTrueIFs(GetDoubleParam("I step"), GetCurrentRange(GetStringParam("Current Range"))) / GetDoubleParam("Iscanrate");
                         }
                         else
                         {
