@@ -873,8 +873,8 @@ namespace DataServer {
             {
                 for (WEX_Channel = 0; WEX_Channel < WEX_Channels; WEX_Channel++)
                 {
-                    ActiveRecord.DataX = ScanWE32Record.data[WEX_Channel + 32];
-                    ProcessEI_data(FastScan.Sending, ActiveRecord.DataX, ActiveRecord.DataY, ActiveRecord.CR, ref I, ref E);
+                    int p = (WEX_Channel + 32) * 3;
+                    SetX24Data(Buffer.GetByte(ScanWE32Record24.data, p), Buffer.GetByte(ScanWE32Record24.data, p + 1), Buffer.GetByte(ScanWE32Record24.data, p + 2));
                     ConvertEI_data(FastScan.Sending, ref I, ref E);
                     we32data[WEX_Channel + 32] = I;
                 }
