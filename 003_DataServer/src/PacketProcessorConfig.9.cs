@@ -361,7 +361,7 @@ namespace DataServer
                 {
                      if (DevOptions.HasFlag(DeviceOptions.B_XRE))
                          if (PVDCOptions.HasFlag(DCOptions.EnvEdoubler))
-                             res = ((code1 - 32768) / 150.0);
+                             res = ((code1 - 32768) / 300.0);
                          else
                              res = ((code1 - 32768) / 600.0);
                      else
@@ -392,8 +392,8 @@ namespace DataServer
 
             AdjustIfrac(ref CR);
             //check 200 / 2M range and calc gain
-            if (value < 14)
-                CR = CR * Method.CalibrationData.CR_gain[value];
+            if (ActiveRecord.CR < 14)
+                CR = CR * Method.CalibrationData.CR_gain[ActiveRecord.CR];
 
             if (DevOptions.HasFlag(DeviceOptions.B_Compactstat))
                 res = (((((double)value - 32768) / 8000.0) * CR));
