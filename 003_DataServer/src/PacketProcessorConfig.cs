@@ -453,11 +453,14 @@ namespace DataServer {
 
         internal void ResetMethodTime() {
             // A separate start-time record takes priority when its century byte is set. Otherwise
-            // the start record is used, and an unreadable stamp falls back to the current PC time.
+            // the start record is used when its century byte is set, and an empty or unreadable
+            // stamp falls back to the current PC time.
             if (StartTimeRecord.TimeStampByteArray[0] > 0) {
                 MethodTime = GetDateTime(StartTimeRecord);
-            } else {
+            } else if (StartRecord.TimeStampByteArray[0] > 0) {
                 MethodTime = GetDateTime(StartRecord);
+            } else {
+                MethodTime = DateTime.Now;
             }
         }
         internal void CheckEndRecord() {
