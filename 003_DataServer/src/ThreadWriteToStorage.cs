@@ -22,7 +22,7 @@ namespace DataServer {
 
         /// <summary>
         /// Filled by this thread and drained by the client-facing methods below; a plain Queue has
-        /// no locking of its own.
+        /// no locking of its own, so every use locks it.
         /// </summary>
         internal Queue<IStorageInterface> storageQueue;
 
@@ -106,7 +106,8 @@ namespace DataServer {
 
                             Write(ref packet);
                             
-                            if (device.IsEndOfMeasurement(packet.Id)) {
+                            // After an end with no client connected there is no file left to close.
+                            if (device.IsEndOfMeasurement(packet.Id) && currentStorage != null) {
                                 // The close marker is written while currentStorage still refers to
                                 // the file being closed, so it carries that file's name.
                                 SendLogfileClosed();
@@ -119,7 +120,9 @@ namespace DataServer {
                                     currentStorage.CloseReader();
                                     currentStorage = null;
                                     device.Storage = null;
-                                    storageQueue.Clear();
+                                    lock (storageQueue) {
+                                        storageQueue.Clear();
+                                    }
                                 }
                                 else {
                                     IStorageInterface newStorage = device.CreateNewStorage(false);
@@ -189,6 +192,9 @@ namespace DataServer {
         }
 
         private void SendDataFilename() {
+            if (currentStorage == null) {
+                return;
+            }
             var fname = System.Text.Encoding.ASCII.GetBytes(currentStorage.FilenameIDF);
             var packet = new Packet {
                 Id = 0x4446,                                  //2 byte ID
@@ -242,11 +248,13 @@ namespace DataServer {
         }
 
         internal String Peek() {
-            if (storageQueue.Count > 0) {
-                return storageQueue.Peek().Filename;
-            }
-            else {
-                return "";
+            lock (storageQueue) {
+                if (storageQueue.Count > 0) {
+                    return storageQueue.Peek().Filename;
+                }
+                else {
+                    return "";
+                }
             }
         }
         /// <summary>
@@ -254,21 +262,27 @@ namespace DataServer {
         /// queue.
         /// </summary>
         internal IStorageInterface GetStorage() {
-            if (storageQueue.Count > 0) {
-                storageQueue.Peek().OpenReader(true);
-                return storageQueue.Dequeue();
-            }
-            else {
-                return null;
+            lock (storageQueue) {
+                if (storageQueue.Count > 0) {
+                    storageQueue.Peek().OpenReader(true);
+                    return storageQueue.Dequeue();
+                }
+                else {
+                    return null;
+                }
             }
         }
         internal int GetStorageQueueCount() {
-            return storageQueue.Count;
+            lock (storageQueue) {
+                return storageQueue.Count;
+            }
         }
 
         internal void EnqueueStorage(IStorageInterface s) {
             try {
-                storageQueue.Enqueue(s);
+                lock (storageQueue) {
+                    storageQueue.Enqueue(s);
+                }
             }
             catch (Exception ex) {
                 logger.Fatal(ex, "Exception in EnqueueStorage");
@@ -280,8 +294,10 @@ namespace DataServer {
         /// Empties the queue and closes each file's writer; readers are left as they are.
         /// </summary>
         internal void ClearQueue() {
-            while (storageQueue.Count > 0) {
-                storageQueue.Dequeue().CloseWriter();
+            lock (storageQueue) {
+                while (storageQueue.Count > 0) {
+                    storageQueue.Dequeue().CloseWriter();
+                }
             }
         }
 
