@@ -308,14 +308,14 @@ namespace DataServer
                                 // QuickScan the first count is 52. The +0.001 stops a quotient
                                 // such as 99.9999 from truncating down to 99.
                                 FNaCv = (Int32)1 + (Int32)Math.Abs(Math.Truncate((Fvertex2_1 - FE_Start) / FE_Step));
-                                FNbCv = FNaCv + (Int32)Math.Abs(Math.Truncate(-(Fend_scan - Fvertex2_1) / FE_Step + 0.001));
-                                FTotCv = (Int32)1 + 2 * (Int32)Math.Abs(Math.Truncate(-(Fend_scan - Fvertex2_1) / FE_Step + 0.001));
+                                FNbCv = FNaCv + (Int32)Math.Truncate(Math.Abs(-(Fend_scan - Fvertex2_1) / FE_Step) + 0.001);
+                                FTotCv = (Int32)1 + 2 * (Int32)Math.Truncate(Math.Abs(-(Fend_scan - Fvertex2_1) / FE_Step) + 0.001);
                             }
                             else
                             {
                                 FNaCv = (Int32)2 + (Int32)Math.Abs(Math.Truncate((Fvertex2_1 - FE_Start) / FE_Step));
-                                FNbCv = FNaCv + (Int32)Math.Abs(Math.Truncate(-(Fend_scan - Fvertex2_1) / FE_Step + 0.001));
-                                FTotCv = (Int32)1 + 2 * (Int32)Math.Abs(Math.Truncate(-(Fend_scan - Fvertex2_1) / FE_Step + 0.001));
+                                FNbCv = FNaCv + (Int32)Math.Truncate(Math.Abs(-(Fend_scan - Fvertex2_1) / FE_Step) + 0.001);
+                                FTotCv = (Int32)1 + 2 * (Int32)Math.Truncate(Math.Abs(-(Fend_scan - Fvertex2_1) / FE_Step) + 0.001);
                             }
                         }
                         // True when the first vertex lies above the second. This is stored in flag
@@ -486,7 +486,7 @@ namespace DataServer
                                     // and keeps its earlier value.
                                     Fend_scan = FE_Start; FE_Curr = FE_Start;
                                     FNaCv = (Int32)(1 + Math.Abs(Math.Truncate((Fvertex2_1 - FE_Start) / FE_Step)));
-                                    FNbCv = (Int32)(FNaCv + Math.Abs(Math.Truncate(-(Fend_scan - Fvertex2_1) / FE_Step + 0.001)));
+                                    FNbCv = (Int32)(FNaCv + Math.Truncate(Math.Abs(-(Fend_scan - Fvertex2_1) / FE_Step) + 0.001));
                                     dir_init = (Fvertex2_1 > Fend_scan);
 
                                     if (dir_init)
