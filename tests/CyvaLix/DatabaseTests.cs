@@ -62,6 +62,7 @@ namespace CyvaLixTests
                 Assert.True(GetNumberOfLevels(h, 1, ref n, ref m)); Assert.Equal(new[] { 2u, 2u }, new[] { n, m });
                 Assert.True(GetUserCyclesPerCycle(h, 1, ref n)); Assert.Equal(1u, n);
                 Assert.True(GetNumberOfPointsInMeasurement(h, 2, ref n)); Assert.Equal(13u, n);
+                Assert.True(GetNumberOfPointsInMeasurementPart(h, 1, ref n)); Assert.Equal(2u, n);
                 Assert.True(GetNumberOfChannelsInMeasurement(h, 1, ref n)); Assert.Equal(2u, n);
                 Assert.True(GetFirstAndLastRowId(h, 2, ref n, ref m)); Assert.Equal(new[] { 5u, 17u }, new[] { n, m });
                 Assert.Equal(new[] { 1, 2 }, GetMeasurementIDs(h));

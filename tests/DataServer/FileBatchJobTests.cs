@@ -211,20 +211,22 @@ namespace Tests.DataServer
                         new BatchLine { Action = BatchLineAction.ExecuteMethod, LineActive = true, Properties = none },
                         new BatchLine { Action = BatchLineAction.DirectCommand, LineActive = true, Properties = new Dictionary<string, string> { { "SetStatusPar", "True" }, { "SetStatusPar.Value", "5" } } },
                         new BatchLine { Action = BatchLineAction.DirectCommand, LineActive = true, Properties = new Dictionary<string, string> { { "WaitForStatusPar", "True" }, { "WaitForStatusPar.Value", "5" }, { "WaitForStatusPar.TimeOut", "10" } } },
+                        // The instrument's digital input is low, so this wait ends at once.
+                        new BatchLine { Action = BatchLineAction.DirectCommand, LineActive = true, Properties = new Dictionary<string, string> { { "WaitForDigin1", "True" }, { "WaitForDigin1.WaitForHi", "False" }, { "WaitForDigin1.TimeOut", "30" } } },
                         new BatchLine { Action = BatchLineAction.LoopEnd, LineActive = true, Properties = none },
                     }
                 };
                 Assert.Equal(RESULT.OK, Call(c => c.WritePacket(new Packet { Id = 0x424D, Data = Binary(batch) })));
                 List<Packet> packets = ReadUntil(0x4245);
                 Assert.Equal(2, packets.Count(p => p.Id == 0xFFFF));
-                Assert.Equal(10, packets.Count(p => p.Id == 0x4250));
+                Assert.Equal(12, packets.Count(p => p.Id == 0x4250));
 
                 string ibi = Path.Combine(Active, System.Text.Encoding.ASCII.GetString(packets.Last().Data));
                 Assert.Equal(5, Scalar(ibi, "SELECT count(*) FROM measurement WHERE id = 21062"));
                 string idf = Directory.GetFiles(Measurements, "DataServer_Batch_Z7_*.idf.sqlite").Single();
                 Assert.Equal(2, Scalar(idf, "SELECT count(*) FROM measurement"));
                 Assert.Equal(4, Scalar(idf, "SELECT count(*) FROM point"));
-                Assert.Equal(10, Scalar(idf, "SELECT count(*) FROM batchprogress"));
+                Assert.Equal(12, Scalar(idf, "SELECT count(*) FROM batchprogress"));
                 Assert.Equal(1, Scalar(idf, "SELECT count(*) FROM batchmethod WHERE k = 'Version' AND v = '1'"));
                 Assert.Equal(0x4245, Scalar(idf, "SELECT id FROM batchpackets ORDER BY rowid DESC LIMIT 1"));
                 Assert.Equal(new[] { "SetStatusPar 5", "GetStatusPar 5", "SetStatusPar 5", "GetStatusPar 5" }, manager.Calls.Where(c => c.Contains("StatusPar")));

@@ -62,7 +62,7 @@ namespace EvnoTix.Tests
             {
                 using (var dummy = new Dummy(manager))
                 {
-                    File.WriteAllLines(names, new[] { "[ChannelNames]", dummy.Serial + "=Rack 2 slot 7" });
+                    File.WriteAllLines(names, new[] { "[ChannelNames]", "; rack and slot of each serial", dummy.Serial + "=Rack 2 slot 7" });
                     Manager.Poll(() => manager.Call(c => c.GetDevices()).Single(d => d.SerialNumber == dummy.Serial).DisplaySerialNumber == "Rack 2 slot 7");
                     dummy.Port = manager.Call(c => c.RestartDataServer(dummy.Serial));
 
