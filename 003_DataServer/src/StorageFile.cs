@@ -136,8 +136,10 @@ namespace DataServer
 
         /// <summary>
         /// Packs as many stored packets as possible into one Packet with Id 0. Each one is framed
-        /// with its id and length before its data. Stops once the buffer reaches
-        /// MaximumSuperPacketSize, so the result can exceed the limit by one packet.
+        /// with its id and length before its data. The data is given twice, where a row of the
+        /// database storage has its processed and its raw data, so both are read alike. Stops once
+        /// the buffer reaches MaximumSuperPacketSize, so the result can exceed the limit by one
+        /// packet.
         /// </summary>
         public void ReadSuperPacket(ref Packet p)
         {
