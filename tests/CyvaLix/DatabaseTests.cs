@@ -13,7 +13,7 @@ namespace CyvaLixTests
     public class DatabaseTests
     {
         [Fact]
-        public void Job1_OpenCheckAndClose_MissingFileFailsCleanly()
+        public void OpenCheckAndClose_MissingFileFailsCleanly()
         {
             using (var db = new TestDb(open: false))
             {
@@ -34,7 +34,7 @@ namespace CyvaLixTests
         }
 
         [Fact]
-        public void Job2_Version()
+        public void VersionAndTestCalls()
         {
             Version version = typeof(Database).Assembly.GetName().Version;
             Assert.Equal("CyvaLix version " + version, Database.Version());
@@ -46,7 +46,7 @@ namespace CyvaLixTests
         }
 
         [Fact]
-        public void Job3_StructureAndTimes()
+        public void StructureAndTimes()
         {
             using (var db = new TestDb())
             {
@@ -92,7 +92,7 @@ namespace CyvaLixTests
         }
 
         [Fact]
-        public void Job4_ReadingData()
+        public void ReadingData()
         {
             using (var db = new TestDb())
             {
@@ -150,7 +150,7 @@ namespace CyvaLixTests
         }
 
         [Fact]
-        public void Job5_MethodParameters()
+        public void ReadingMethodParameters()
         {
             using (var db = new TestDb())
             {
@@ -169,7 +169,7 @@ namespace CyvaLixTests
         }
 
         [Fact]
-        public void Job6_AnalysisInIdfAndCalcFiles()
+        public void AnalysisInIdfAndCalcFiles()
         {
             using (var db = new TestDb())
             {
@@ -221,7 +221,7 @@ namespace CyvaLixTests
         }
 
         [Fact]
-        public void Job7_DrtThroughTheTool()
+        public void DrtThroughTheTool()
         {
             using (var db = new TestDb())
             {
@@ -247,7 +247,7 @@ namespace CyvaLixTests
         }
 
         [Fact]
-        public void Job8_TransformsOnReadData()
+        public void TransformsOnReadData()
         {
             Assert.Equal(DataTransformType._translin, GetDatatransformType("A + B*y"));
             Assert.Equal(DataTransformType._none, GetDatatransformType("A+B*y"));

@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests.DataServer
 {
     /// <summary>
-    /// Issue 5 jobs 6 to 8 (files, a batch, device commands and recovery) through a
+    /// Files, a batch, device commands and recovery through a
     /// DataServerService.Client against the simulated instrument.
     /// </summary>
     public class FileBatchJobTests : DataServerTestBase

@@ -293,7 +293,7 @@ namespace EvnoTix.Tests
         }
     }
 
-    /// <summary>Issue 6 jobs 2 to 8 through a DataServerManagerService.Client against the served manager.</summary>
+    /// <summary>The manager's jobs through a DataServerManagerService.Client against the served manager.</summary>
     public partial class ManagerTests
     {
         [Fact]

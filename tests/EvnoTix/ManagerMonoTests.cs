@@ -7,7 +7,7 @@ using Xunit;
 
 namespace EvnoTix.Tests
 {
-    /// <summary>Issue 11: the window, the index and the device's name as the manager runs under Mono.</summary>
+    /// <summary>The window, the index and the device's name as the manager runs under Mono.</summary>
     public partial class ManagerTests
     {
         /// <summary>The X map state of the manager's window(s), as xwininfo tells it.</summary>
