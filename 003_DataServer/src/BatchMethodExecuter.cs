@@ -69,7 +69,7 @@ namespace DataServer {
             Device = deviceBase;
             BatchMethod = new BatchMethod();
             StartPacket = new Packet() {
-                Id = 20992,
+                Id = (int)PacketID.START_RUN0,
                 Data = new byte[2]
                 };
             try {
@@ -119,7 +119,7 @@ namespace DataServer {
         private void CloseBatchStorage() {
             string bsFileName = Device.Processor.BatchStorage.Filename;
             Packet bsClosedPacket = new Packet {
-                Id = 16965,
+                Id = (int)PacketID.EOB,
                 Data = System.Text.Encoding.ASCII.GetBytes(Device.Processor.BatchStorage.Filename),
                 };
             Device.Processor.BatchStorage.CloseReader();
@@ -222,7 +222,7 @@ namespace DataServer {
             Device.Processor.Config.Method.Parameters["_BoostType"] = ((int)Device.Processor.Config.BoostTypeActual).ToString("D");
             Device.Processor.Config.ProcessMethod();
             MT = new Packet() {
-                Id = 19796
+                Id = (int)PacketID.RMETHOD
                 };
             try {
                 using (var memory = new MemoryStream())
@@ -665,7 +665,7 @@ namespace DataServer {
 
         private void Send2wordQuery(byte c1, ref short w1, ref short w2) {
             Packet P = new Packet() {
-                Id = 20736,
+                Id = (int)PacketID.CHARS_IN,
                 Data = new byte[2 + 2 + 2 + 2]
                 };
             P.Data[0] = c1;
@@ -682,7 +682,7 @@ namespace DataServer {
             }
 
         private void Send2floatQuery(byte c1, ref float w1, ref float w2) {
-            Packet P = new Packet { Id = 20736, Data = new byte[10] };
+            Packet P = new Packet { Id = (int)PacketID.CHARS_IN, Data = new byte[10] };
             P.Data[0] = c1;
             BitConverter.GetBytes(w1).CopyTo(P.Data,1);
             BitConverter.GetBytes(w2).CopyTo(P.Data, 5);
@@ -698,7 +698,7 @@ namespace DataServer {
 
         private void Send4boolQuery(byte c1, ref bool b1, ref bool b2, ref bool b3, ref bool b4) {
             Packet P = new Packet() {
-                Id = 20736,
+                Id = (int)PacketID.CHARS_IN,
                 Data = new byte[8]
                 };
             P.Data[0] = c1;

@@ -28,7 +28,7 @@ namespace DataServer
       Device.UseTPackage();
       StartPacket = new Packet
       {
-        Id = 0x5200,
+        Id = (int)PacketID.START_RUN0,
         Data = new byte[2]
       };
     }
@@ -44,7 +44,7 @@ namespace DataServer
       Device.Processor.Config.ProcessMethod();
 
       // The method is serialised with Thrift binary protocol into the MT packet payload.
-      MT = new Packet() { Id = (0x4D54) };	// Method packet to use with WriteMethod
+      MT = new Packet() { Id = (int)PacketID.RMETHOD };	// Method packet to use with WriteMethod
       try
       {
         using (var output = new MemoryStream())

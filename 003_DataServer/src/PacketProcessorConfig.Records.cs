@@ -19,7 +19,7 @@ namespace DataServer
 
             p = new ThriftDataServer.Packet();
 
-            p.Id = 0x5000;
+            p.Id = (int)PacketID.GENERIC_REQUEST;
             // Payload length in bytes; the buffer is three bytes longer for the command byte and
             // the two length bytes, so 1480 gives a 1483-byte Data array.
             int Mlength = 1480;

@@ -538,11 +538,11 @@ namespace DataServer
                 // These two ids switch timed batching on and off. The first one starts the timer
                 // that commits and reopens a transaction every 200 ms. The other stops the timer
                 // and commits what is pending.
-                if (rawPacket.Id == 19796)
+                if (rawPacket.Id == (int)PacketID.RMETHOD)
                 {
                     StartTransactionTimer();
                 }
-                else if (rawPacket.Id == 65535)
+                else if (rawPacket.Id == (int)PacketID.EOM)
                 {
                     StopTransactionTimer();
                 }

@@ -98,7 +98,7 @@ namespace DataServer {
                     if (device.readThread.packetBuffer.TryDequeue(out packet)) {
                         // Packets the handler rejects are dropped without being stored.
                         if (device.PacketHandlerStore(ref packet)) {
-                            if (packet.Id == 0xFFFF) { //IDF_HEADER
+                            if (packet.Id == (int)PacketID.EOM) { //IDF_HEADER
                                 // The data file name is written before the header packet itself,
                                 // so it sits ahead of the header in the stored stream.
                                 SendDataFilename();
@@ -135,7 +135,7 @@ namespace DataServer {
                                 device.OnStatusChanged();
                             }
 
-                            if (packet.Id == 0x4245) { //dsRecoveryEndID
+                            if (packet.Id == (int)PacketID.EOB) { //dsRecoveryEndID
                                 // The new storage is only queued as next; currentStorage is still
                                 // the recovery file in the calls below.
                                 IStorageInterface newStorage = device.CreateNewStorage(false);
@@ -238,7 +238,7 @@ namespace DataServer {
 
             // A header packet that arrives with no client connected removes the current file after
             // the header is written.
-            if (p.Id == 0xFFFF && device.Status.Connection != ConnectionStatus.CONNECTED) {
+            if (p.Id == (int)PacketID.EOM && device.Status.Connection != ConnectionStatus.CONNECTED) {
                 currentStorage?.Delete();
             }
         }

@@ -235,7 +235,7 @@ namespace DataServer.Device
 
                 p = new Packet
                 {
-                    Id = 0x4300,
+                    Id = (int)PacketID.WRITE_MEM,
                     Data = new byte[] { 0x8F, 0x00, 0x00, 0x00, 0x00 },
                 };
 

@@ -375,7 +375,7 @@ namespace DataServer.Device
                                         result = RESULT.REQUIRES_FIRMWARE_UPGRADE;
 
                                         byte[] data = new byte[5] { 143, 0, 0, 0, 0 };
-                                        Packet newPacket = new Packet() { Id = 17152, Data = data };
+                                        Packet newPacket = new Packet() { Id = (int)PacketID.WRITE_MEM, Data = data };
                                         WritePacket(newPacket);
                                     }
                                     else
@@ -813,7 +813,7 @@ namespace DataServer.Device
             if (result == RESULT.OK)
             {
                 byte[] data = new byte[4] { 15, 0x1, 0x0, 0x0 };
-                Packet p = new Packet() { Id = 20480, Data = data };
+                Packet p = new Packet() { Id = (int)PacketID.GENERIC_REQUEST, Data = data };
                 result = WritePacket(p);
             }
 
