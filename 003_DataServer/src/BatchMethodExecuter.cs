@@ -217,8 +217,7 @@ namespace DataServer {
             }
 
         private void DefineMethod(Dictionary<string, string> properties) {
-            foreach (KeyValuePair<string, string> pair in properties) {  }
-                Device.Processor.Config.Method.Parameters = new Dictionary<string, string>(properties);
+            Device.Processor.Config.Method.Parameters = new Dictionary<string, string>(properties);
             Device.Processor.Config.Method.Parameters["_BoostType"] = ((int)Device.Processor.Config.BoostTypeActual).ToString("D");
             Device.Processor.Config.ProcessMethod();
             MT = new Packet() {
