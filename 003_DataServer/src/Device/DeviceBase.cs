@@ -373,7 +373,7 @@ namespace DataServer.Device
                 s.OpenWriter();
                 Packet packet = new Packet
                 {
-                    Id = (int)0xffff,
+                    Id = (int)PacketID.EOM,
                     Data = new byte[] { 0xff, 0xff }
                 };
                 byte[] pData = Processor.RawToData(ref packet);
@@ -1041,7 +1041,7 @@ namespace DataServer.Device
                                         }
                                         Packet p = new Packet
                                         {
-                                            Id = 0xF5,
+                                            Id = SharedConstants.FAST_SCAN_POINT,
                                             Data = new byte[8]
                                         };
                                         BitConverter.GetBytes(data[i, 0]).CopyTo(p.Data, 0);

@@ -449,13 +449,13 @@ namespace DataServer.Device
                             break;
                         // These IDs are handled only by the packet handler; nothing is sent to the
                         // device.
-                        case 0x494F:
-                        case 0x4D54:
+                        case (int)PacketID.FAST_SCAN_MODE:
+                        case (int)PacketID.RMETHOD:
                         case 0x5057:
-                        case 0x5550:
+                        case (int)PacketID.UPDATE_PARAMETERS:
                             handled = false;
                             break;
-                        case 0x5551:
+                        case (int)PacketID.UPDATE_PACKET:
                             AddUpdateInfo(p.Data);
                             handled = false;
                             break;

@@ -480,7 +480,7 @@ namespace DataServer.Device
                                 result = Write(p.Data);
                                 break;
                             }
-                        case 18767:
+                        case (int)PacketID.FAST_SCAN_MODE:
                             {
                                 encryptPacket = false;
                                 FT_STATUS ftStatus = HandleIOPacket(ref p);
@@ -492,12 +492,12 @@ namespace DataServer.Device
                                 }
                                 break;
                             }
-                        case 19712:
+                        case (int)PacketID.RECEIVE_METHOD:
                             {
                                 encryptPacket = true;
                                 break;
                             }
-                        case 21841:
+                        case (int)PacketID.UPDATE_PACKET:
                             {
                                 AddUpdateInfo(p.Data);
                                 encryptPacket = false;
