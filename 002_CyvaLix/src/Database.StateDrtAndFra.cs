@@ -163,7 +163,7 @@ namespace CyvaLix
 
 
             static string FormatDrtInputValue( double value, NumberFormatInfo nfi) { return value.ToString("0.0000E+00", nfi); }
-            static double ConvertToDouble(string input, NumberFormatInfo nfi) { var rr = input; return Double.Parse(rr, nfi); }
+            static double ConvertToDouble(string input, NumberFormatInfo nfi) { return Double.Parse(input, nfi); }
 
             static NumberFormatInfo GetNumberFormatInfo() {
                 var theta = new NumberFormatInfo();

@@ -117,7 +117,6 @@ namespace DataServer {
             }
 
         private void CloseBatchStorage() {
-            string bsFileName = Device.Processor.BatchStorage.Filename;
             Packet bsClosedPacket = new Packet {
                 Id = (int)PacketID.EOB,
                 Data = System.Text.Encoding.ASCII.GetBytes(Device.Processor.BatchStorage.Filename),
@@ -658,7 +657,6 @@ namespace DataServer {
             }
 
         private void CheckPCexec_Exited(object sender, EventArgs e) {
-            Process startProc = sender as Process;
             Device.Processor.TempSource = TDeviceTempSource.Dts_Package;
             }
 

@@ -82,11 +82,6 @@ namespace DataServer {
                 MultiplyStringNumbers(ref potentialrangelist, 1 / 50.0);
             }
 
-            var sbs = new StringBuilder();
-            foreach (var pr in potentialrangelist) {
-                sbs.Append(pr); sbs.Append(" ");
-            }
-
             // Returns 0 when the parameter is missing or not in the list. A missing match is only
             // logged, so the first range is used silently.
             if (((Method.Parameters.ContainsKey("Potential range")) == true)) {
@@ -112,9 +107,7 @@ namespace DataServer {
 
             var collection = new Collection<string>();
 
-            var sbs = new StringBuilder();
             foreach (var pr in potentialrangelist) {
-                sbs.Append(pr); sbs.Append(" ");
                 int d = int.Parse(new string(pr.Where(c => Char.IsDigit(c)).ToArray()));
                 string a = new string(pr.Where(c => Char.IsLetter(c)).ToArray());
                 collection.Add(String.Format("{0:0.##}{1}", (d*v).ToString(),a));

@@ -440,7 +440,7 @@ namespace DataServer
             
             // The gain is only multiplied in for codes below 14, but the divisors below always
             // index CR_gain[curmax]. Range codes must therefore be valid indexes into that table.
-            if (curmax < (byte)14)
+            if (curmax < 14)
                 ifrac = ifrac * Method.CalibrationData.CR_gain[curmax];
 
             if (FastScan)

@@ -569,7 +569,7 @@ namespace DataServer
 
 		private double Zfactor()
 		{
-			return (double)(1.0 / GetI(1.0, ActiveRecord.CR, ActiveRecord.GainX) * (GetE(1.0, 0) * Calc_E(1.0, FErange)));
+			return 1.0 / GetI(1.0, ActiveRecord.CR, ActiveRecord.GainX) * (GetE(1.0, 0) * Calc_E(1.0, FErange));
 		}
 
 		internal double NextPot(int w1)
@@ -610,7 +610,7 @@ namespace DataServer
 			idata[4] = Icalc1(d5, HPF100, cr1);
 			idata[5] = Icalc1(d6, HPF100, cr1);
 			II = Pbuilder_result(idata);
-			I2 = (double)idata[0];
+			I2 = idata[0];
 		}
 
 		private double Icalc1(ushort Icode, double cx, byte cr1)

@@ -101,7 +101,7 @@ namespace DataServer
 			{
 				resultByte[0] = 3;
 				result.Enqueue(resultByte, 0, 1);
-				result.Enqueue(BitConverter.GetBytes((double)this.ActiveFrecord.DataQ.Value), 0, 8);
+				result.Enqueue(BitConverter.GetBytes(this.ActiveFrecord.DataQ.Value), 0, 8);
 			}
 
 			// Add point to IDF

@@ -307,15 +307,15 @@ namespace DataServer
                                 // This gives FNaCv = 51, FNbCv = 151 and FTotCv = 201. Without
                                 // QuickScan the first count is 52. The +0.001 stops a quotient
                                 // such as 99.9999 from truncating down to 99.
-                                FNaCv = (Int32)1 + (Int32)Math.Abs(Math.Truncate((Fvertex2_1 - FE_Start) / FE_Step));
+                                FNaCv = 1 + (Int32)Math.Abs(Math.Truncate((Fvertex2_1 - FE_Start) / FE_Step));
                                 FNbCv = FNaCv + (Int32)Math.Truncate(Math.Abs(-(Fend_scan - Fvertex2_1) / FE_Step) + 0.001);
-                                FTotCv = (Int32)1 + 2 * (Int32)Math.Truncate(Math.Abs(-(Fend_scan - Fvertex2_1) / FE_Step) + 0.001);
+                                FTotCv = 1 + 2 * (Int32)Math.Truncate(Math.Abs(-(Fend_scan - Fvertex2_1) / FE_Step) + 0.001);
                             }
                             else
                             {
-                                FNaCv = (Int32)2 + (Int32)Math.Abs(Math.Truncate((Fvertex2_1 - FE_Start) / FE_Step));
+                                FNaCv = 2 + (Int32)Math.Abs(Math.Truncate((Fvertex2_1 - FE_Start) / FE_Step));
                                 FNbCv = FNaCv + (Int32)Math.Truncate(Math.Abs(-(Fend_scan - Fvertex2_1) / FE_Step) + 0.001);
-                                FTotCv = (Int32)1 + 2 * (Int32)Math.Truncate(Math.Abs(-(Fend_scan - Fvertex2_1) / FE_Step) + 0.001);
+                                FTotCv = 1 + 2 * (Int32)Math.Truncate(Math.Abs(-(Fend_scan - Fvertex2_1) / FE_Step) + 0.001);
                             }
                         }
                         // True when the first vertex lies above the second. This is stored in flag

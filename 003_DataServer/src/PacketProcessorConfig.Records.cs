@@ -13,9 +13,7 @@ namespace DataServer
         #region CalDataPage
         internal ThriftDataServer.RESULT CalibrationDataToPacket(ref CalibrationData data, out ThriftDataServer.Packet p)
         {
-            // Never changed below, so the method always returns the RESULT whose value is 0; the
-            // packet is built without checking any field.
-            int Myresult = 0;
+            // Always OK: the packet is built without checking any field.
 
             p = new ThriftDataServer.Packet();
 
@@ -97,7 +95,7 @@ namespace DataServer
             Utils.ToBytes(data.PGAresiduals, ref p, ref MyStart, 5, 2, 5);
             Utils.ToBytes(data.CR_Cf, ref p, ref MyStart, 8, 2, 2);
 
-            return (RESULT)Myresult;
+            return RESULT.OK;
         }
         #endregion
 
@@ -245,7 +243,7 @@ namespace DataServer
             {
                 // Y2 carries the pExe result as a double and is rounded to the nearest int for the
                 // event.
-                double pExeEndResult = (double)PeripheralGroup.Y2;
+                double pExeEndResult = PeripheralGroup.Y2;
                 // Raise the event by using the () operator.
                 PexeEndedEventArgs m = new() { pExeEndResult = (int)Math.Round(pExeEndResult) , TempSource = Shared.TDeviceTempSource.Dts_Analog};//if BBpowered on, then it's analog (4), then convert to Shared.TDeviceTempSource type
                 PcExeEnded?.Invoke(this, m);

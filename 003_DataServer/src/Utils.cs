@@ -205,7 +205,7 @@ namespace DataServer
 
         internal static void ToBytes(int src, ref Packet dest, ref int offset)
         {
-            BitConverter.GetBytes((Int32)src).CopyTo(dest.Data, offset);
+            BitConverter.GetBytes(src).CopyTo(dest.Data, offset);
             offset += 4;
         }
 

@@ -455,7 +455,6 @@ ON CONFLICT(file, measurement_id) DO UPDATE SET start_time=@start_time, end_time
                                 // The last measurement that reads successfully decides the project
                                 // folder the file is moved to.
                                 Project = data.project;
-                                string op = data.op;
                             }
                         }
                     }

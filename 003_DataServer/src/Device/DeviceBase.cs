@@ -747,7 +747,7 @@ namespace DataServer.Device
                 Send4byteQuery(0x81, ref majorIPverByte, ref minorIPverByte, ref piptypeH, ref piptypeL);
                 majorIPver = (SByte)(majorIPverByte);
                 minorIPver = (SByte)(minorIPverByte);
-                piptype = (int)(piptypeH << 8) | (piptypeL);
+                piptype = (piptypeH << 8) | (piptypeL);
             }
 
             Processor.Config.Method.DeviceRecord.PipType = (short)piptype;
@@ -1093,7 +1093,7 @@ namespace DataServer.Device
             Data[StartIndex + 4] = (byte)(now.Hour);
             Data[StartIndex + 5] = (byte)(now.Minute);
             Data[StartIndex + 6] = (byte)(now.Second);
-            Data[StartIndex + 7] = (byte)(Math.Truncate((float)(now.Millisecond / 10f)));
+            Data[StartIndex + 7] = (byte)(Math.Truncate(now.Millisecond / 10f));
 
         }
         private void InsertProgressPacket(ushort cycle)
@@ -1563,7 +1563,7 @@ namespace DataServer.Device
                     transport.Open();
                     try
                     {
-                        DSMclient.SetDeviceTemperature(SerialNumber, Convert.ToInt32(value));
+                        DSMclient.SetDeviceTemperature(SerialNumber, value);
                     }
                     finally
                     {
