@@ -166,10 +166,10 @@ namespace CyvaLix
             static double ConvertToDouble(string input, NumberFormatInfo nfi) { return Double.Parse(input, nfi); }
 
             static NumberFormatInfo GetNumberFormatInfo() {
-                var theta = new NumberFormatInfo();
-                theta.NumberGroupSeparator = ",";
-                theta.NumberDecimalSeparator = ".";
-                return theta;
+                var formatInfo = new NumberFormatInfo();
+                formatInfo.NumberGroupSeparator = ",";
+                formatInfo.NumberDecimalSeparator = ".";
+                return formatInfo;
             }
 
             // Check for the pyDRTtools executable
@@ -348,7 +348,7 @@ namespace CyvaLix
                     SQLiteConnection conn = GetConnection(dbHash);
                     if (conn != null)
                     {
-                        var tran = ConvertDateTime(DateTime.Now);
+                        var analyseDateTime = ConvertDateTime(DateTime.Now);
                         var sql = @"INSERT INTO drt_Analyse(measurement_id, " +
                                          "AnalyseDateTime, " +
                                          "point_s, " +
@@ -370,7 +370,7 @@ namespace CyvaLix
                         using (SQLiteCommand command = new SQLiteCommand(sql, conn))
                         {
                             command.Parameters.Add("@measurement_id", System.Data.DbType.Int32).Value = measId;
-                            command.Parameters.Add("@AnalyseDateTime", System.Data.DbType.String).Value = tran;
+                            command.Parameters.Add("@AnalyseDateTime", System.Data.DbType.String).Value = analyseDateTime;
                             command.Parameters.Add("@point_s", System.Data.DbType.Int32).Value = point_s;
                             command.Parameters.Add("@point_e", System.Data.DbType.Int32).Value = point_e;
                             command.Parameters.Add("@drt_params", System.Data.DbType.String).Value = drtparams;
@@ -443,20 +443,20 @@ namespace CyvaLix
                     using (var reader = new StreamReader(fileEIS))
                     {
                         // Header
-                        var theta = reader.ReadLine();
+                        var header = reader.ReadLine();
 
                         var cnt = 1;
                         while (true)
                         {
-                            var theta2 = reader.ReadLine();
-                            if ((theta2 != null) && (theta2 != string.Empty))
+                            var line = reader.ReadLine();
+                            if ((line != null) && (line != string.Empty))
                             {
                                 // Split csv 7 items
                                 var delimiters = new char[] { ',' };
-                                var theta2_items = theta2.Split(delimiters);
-                                if (theta2_items.Length == 7)
+                                var items = line.Split(delimiters);
+                                if (items.Length == 7)
                                 {
-                                    Drt_WriteEis(conn, drtId, cnt++, theta2_items);
+                                    Drt_WriteEis(conn, drtId, cnt++, items);
                                 }
                                 else
                                     break;
@@ -546,15 +546,15 @@ namespace CyvaLix
                         var cnt = 1;
                         while (true)
                         {
-                            var theta2 = reader.ReadLine();
-                            if ((theta2 != null) && (theta2 != string.Empty))
+                            var line = reader.ReadLine();
+                            if ((line != null) && (line != string.Empty))
                             {
                                 // Split csv 2 items
                                 var delimiters = new char[] { ',' };
-                                var theta2_items = theta2.Split(delimiters);
-                                if (theta2_items.Length == 2)
+                                var items = line.Split(delimiters);
+                                if (items.Length == 2)
                                 {
-                                    Drt_WriteDrt(conn, drtId, cnt++, theta2_items);
+                                    Drt_WriteDrt(conn, drtId, cnt++, items);
                                 }
                                 else
                                     break;

@@ -296,9 +296,9 @@ namespace DataServer
 			const int Type = 7;
 			resultByte[0] = Type;
 			result.Enqueue(resultByte, 0, 1);
-			foreach (var var in this.we32data)
+			foreach (var value in this.we32data)
 			{
-				result.Enqueue(BitConverter.GetBytes(var), 0, 8);
+				result.Enqueue(BitConverter.GetBytes(value), 0, 8);
 			}
 
 			uint Status = this.GetIDFPointStatus(false, isFloat);

@@ -1758,11 +1758,11 @@ namespace DataServer
 
         private void IDFInsertNewMeasurement(ref byte[] mt, SQLiteTransaction tra)
         {
-            using (SQLiteCommand motionCommand = new SQLiteCommand("INSERT INTO measurement (mt) VALUES (@mt)", dbConnectionWriter, tra))
+            using (SQLiteCommand insertMethodCommand = new SQLiteCommand("INSERT INTO measurement (mt) VALUES (@mt)", dbConnectionWriter, tra))
             {
-                motionCommand.Parameters.Add("@mt", DbType.Binary).Value = mt;
-                motionCommand.ExecuteNonQuery();
-                motionCommand.Parameters.Clear();
+                insertMethodCommand.Parameters.Add("@mt", DbType.Binary).Value = mt;
+                insertMethodCommand.ExecuteNonQuery();
+                insertMethodCommand.Parameters.Clear();
             }
 
             using (SQLiteCommand lastinsertidCommand = new SQLiteCommand("SELECT last_insert_rowid() FROM measurement", dbConnectionWriter))

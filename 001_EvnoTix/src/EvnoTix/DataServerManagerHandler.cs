@@ -761,8 +761,8 @@ namespace EvnoTix
 
             };
 
-            DataServerProcess dspCenter = new DataServerProcess(mydevice, settings);
-            dspCenter.LoadFile(filename, project, fileappendix);
+            DataServerProcess tempDataServer = new DataServerProcess(mydevice, settings);
+            tempDataServer.LoadFile(filename, project, fileappendix);
             return mydevice;
 
 

@@ -1268,12 +1268,12 @@ namespace DataServer.Device
 
                 if (r == RESULT.OK)
                 {
-                    Boolean cts_prev = dsr;
+                    Boolean dsr_prev = dsr;
                     int retry = 0;
-                    while (cts_prev == dsr && r == RESULT.OK)
+                    while (dsr_prev == dsr && r == RESULT.OK)
                     {
-                        r = GetModemStatus(out Boolean cts_new, out cts_prev);
-                        if (r == RESULT.OK && cts_prev == dsr)
+                        r = GetModemStatus(out Boolean cts_new, out dsr_prev);
+                        if (r == RESULT.OK && dsr_prev == dsr)
                         {
                             retry++;
                             if (retry > 20)
