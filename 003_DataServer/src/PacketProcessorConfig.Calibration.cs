@@ -133,7 +133,7 @@ namespace DataServer
         /// </summary>
         private void EIScalibrate(ref PacketProcessorData.Rac_settings data)
         {
-            Complex xmeas, addit;
+            Complex xmeas, ymeas;
             // Simulation mode is selected by a negative fcontrol together with a detector or dummy
             // setting. The input then becomes X=1 with Y equal to the nominal impedance: 1000 or
             // 2500 for a detector, or 10^fdummy ohms for a dummy load.
@@ -144,17 +144,17 @@ namespace DataServer
                 if (data.fdetector != 0)
                     if ((data.deviceId == PacketProcessorData.TGarteniaTestDeviceId.ITD_PStat)||(data.deviceId==PacketProcessorData.TGarteniaTestDeviceId.ITD_CStatIcs50)||
                         (data.deviceId==PacketProcessorData.TGarteniaTestDeviceId.ITD_CStat)||(data.deviceId == PacketProcessorData.TGarteniaTestDeviceId.ITD_CStatXre))
-                        addit = new Complex(1000, 0);
+                        ymeas = new Complex(1000, 0);
                     else
-                        addit = new Complex(2500, 0);
+                        ymeas = new Complex(2500, 0);
                 else
-                    addit = new Complex(Math.Pow(10, data.fdummy), 0);
+                    ymeas = new Complex(Math.Pow(10, data.fdummy), 0);
                 xmeas = new Complex(1, 0);
             }
             else
             {
                 xmeas = new Complex(data.Xre, data.Xim);
-                addit = new Complex(data.Yre, data.Yim);
+                ymeas = new Complex(data.Yre, data.Yim);
             }
 
             var m = (ushort)Math.Abs(data.fcontrol);
@@ -166,63 +166,63 @@ namespace DataServer
                 // Because the simulated chain is the inverse of the measured one, the section
                 // order has to be mirrored too.
                 if (((data.fdetector == 0) & sim) && ((m & 256) != 256))
-                    CorrectZ(8, 0, data, ref xmeas, ref addit, sim);
+                    CorrectZ(8, 0, data, ref xmeas, ref ymeas, sim);
 
                 if ((m & 1) != 1)
-                    CorrectZ(4, 0, data, ref xmeas, ref addit, sim);
+                    CorrectZ(4, 0, data, ref xmeas, ref ymeas, sim);
 
                 if ((m & 2) != 2)
-                    CorrectZ(5, 0, data, ref xmeas, ref addit, sim);
+                    CorrectZ(5, 0, data, ref xmeas, ref ymeas, sim);
 
                 if ((m & 4) != 4)
                     if (data.fdetector == 6)
-                        CorrectZ(0, 0, data, ref xmeas, ref addit, sim);
+                        CorrectZ(0, 0, data, ref xmeas, ref ymeas, sim);
                     else
-                        CorrectZ(0, data.A[0], data, ref xmeas, ref addit, sim);
+                        CorrectZ(0, data.A[0], data, ref xmeas, ref ymeas, sim);
 
                 if ((m & 8) != 8)
                     if (data.fdetector == 7)
-                        CorrectZ(1, 0, data, ref xmeas, ref addit, sim);
+                        CorrectZ(1, 0, data, ref xmeas, ref ymeas, sim);
                     else
-                        CorrectZ(1, data.A[1], data, ref xmeas, ref addit, sim);
+                        CorrectZ(1, data.A[1], data, ref xmeas, ref ymeas, sim);
 
                 if ((m & 16) != 16)
                     if (data.fdetector == 9)
-                        CorrectZ(2, 2, data, ref xmeas, ref addit, sim);
+                        CorrectZ(2, 2, data, ref xmeas, ref ymeas, sim);
                     else
-                        CorrectZ(2, data.A[2], data, ref xmeas, ref addit, sim);
+                        CorrectZ(2, data.A[2], data, ref xmeas, ref ymeas, sim);
 
                 if ((m & 32) != 32)
                     if (data.fdetector == 10)
-                        CorrectZ(3, 2, data, ref xmeas, ref addit, sim);
+                        CorrectZ(3, 2, data, ref xmeas, ref ymeas, sim);
                     else
-                        CorrectZ(3, data.A[3], data, ref xmeas, ref addit, sim);
+                        CorrectZ(3, data.A[3], data, ref xmeas, ref ymeas, sim);
 
 
                 if (data.fdetector == 0)
                 {
                     if ((m & 64) != 64)
-                        CorrectZ(6, data.A[6], data, ref xmeas, ref addit, sim);
+                        CorrectZ(6, data.A[6], data, ref xmeas, ref ymeas, sim);
 
                     if ((m & 128) != 128)
-                        CorrectZ(7, 0, data, ref xmeas, ref addit, sim);
+                        CorrectZ(7, 0, data, ref xmeas, ref ymeas, sim);
 
                     // In a real measurement this step is the final correction. Its simulated
                     // counterpart is the first step above.
                     if ((!sim) && ((m & 256) != 256))
-                        CorrectZ(8, 0, data, ref xmeas, ref addit, sim);
+                        CorrectZ(8, 0, data, ref xmeas, ref ymeas, sim);
                 }
             }
 
             // A zero X after correction gives a non-finite impedance.
-            Complex cZ = Complex.Divide(addit, xmeas);
+            Complex cZ = Complex.Divide(ymeas, xmeas);
             data.z1cor = cZ.Real;
             data.z2cor = cZ.Imaginary;
 
             data.Xre_cor = xmeas.Real;
             data.Xim_cor = xmeas.Imaginary;
-            data.Yre_cor = addit.Real;
-            data.Yim_cor = addit.Imaginary;
+            data.Yre_cor = ymeas.Real;
+            data.Yim_cor = ymeas.Imaginary;
         }
 
         private void CorrectZ(int section, int setting, PacketProcessorData.Rac_settings data, ref Complex xmeas, ref Complex ymeas, bool sim)
@@ -607,10 +607,10 @@ namespace DataServer
                 gain = Utils.PowerOf2(gain1);
             else
                 gain = Utils.PowerOf2(gain1) * Method.CalibrationData.PGAx.PGAgain[gain1];
-            double domt = 1;
-            double performer12 = -2 * Math.PI * freq * gain * tlp;
-            double temp1 = re1 * domt - im1 * performer12;
-            double temp2 = im1 * domt + re1 * performer12;
+            double realPart = 1;
+            double imagPart = -2 * Math.PI * freq * gain * tlp;
+            double temp1 = re1 * realPart - im1 * imagPart;
+            double temp2 = im1 * realPart + re1 * imagPart;
             re1 = temp1;
             im1 = temp2;
         }
@@ -623,10 +623,10 @@ namespace DataServer
                 gain = Utils.PowerOf2(gain1);
             else
                 gain = Utils.PowerOf2(gain1) * Method.CalibrationData.PGAy.PGAgain[gain1];
-            double domt = 1;
-            double performer12 = -2 * Math.PI * freq * gain * tlp;
-            double temp1 = re1 * domt - im1 * performer12;
-            double temp2 = im1 * domt + re1 * performer12;
+            double realPart = 1;
+            double imagPart = -2 * Math.PI * freq * gain * tlp;
+            double temp1 = re1 * realPart - im1 * imagPart;
+            double temp2 = im1 * realPart + re1 * imagPart;
             re1 = temp1;
             im1 = temp2;
         }
