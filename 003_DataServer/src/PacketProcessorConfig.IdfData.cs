@@ -658,7 +658,7 @@ namespace DataServer
 		/// <param name="isFloat">use the FRA data values as they are</param>
 		private void AddFRArecord(double multisinefactor, bool isFloat = false, bool PrimChannel = true)
 		{
-			// Columns are capped at 32 and vectextemp at 64. max_frame and calirex above 32 would
+			// Columns are capped at 32 and vectextemp at 64. max_frame and pointsPerFrame above 32 would
 			// index past fra_osc_data.
 			ActiveFraData.fra_osc_data = new double[3, 32];
 			double[,] vectextemp = new double[2, 64];
@@ -666,7 +666,7 @@ namespace DataServer
 			double Calibe = 0.0;
 			double Isample, Esample;
 			double Iv = 0.0, Ev = 0.0;
-			int calirex;
+			int pointsPerFrame;
 			double fra_realint, fra_imagint;
 			double fra_realintdis, fra_imagintdis;
 			double fra_realint2, fra_imagint2, fra_reale2, fra_image2;
@@ -733,7 +733,7 @@ namespace DataServer
 				this.ActiveFraData.fra_osc_data[2, frame] = Esample;
 			}
 
-			calirex = this.ActiveFraRecord.np_in_frame / this.ActiveFraRecord.n_channels;
+			pointsPerFrame = this.ActiveFraRecord.np_in_frame / this.ActiveFraRecord.n_channels;
 			fra_realint = 0;
 			fra_imagint = 0;
 			fra_realintdis = 0.0;
@@ -763,11 +763,11 @@ namespace DataServer
 
 			// The frequency follows from the frame length. For example, 32 samples at an interval
 			// of 0.001 s give 31.25 Hz.
-			double frq = 1.0 / (calirex * this.ActiveFraRecord.interval);
+			double frq = 1.0 / (pointsPerFrame * this.ActiveFraRecord.interval);
 
-			for (int frame = 0; frame < calirex; frame++)
+			for (int frame = 0; frame < pointsPerFrame; frame++)
 			{
-				time = 6.283185307179586 * frame / calirex;
+				time = 6.283185307179586 * frame / pointsPerFrame;
 				if (this.femsine && frq < 100.0)
 				{
 					time = 2.0 * time;
@@ -800,7 +800,7 @@ namespace DataServer
 
 			track = 0;
 
-			shifttemp = calirex / 6.283185307179586;
+			shifttemp = pointsPerFrame / 6.283185307179586;
 
 			// The first loop walks until the shifted potential goes negative and the second walks
 			// until it turns positive again, stopping at 32. The samples are then rotated by track
@@ -820,9 +820,9 @@ namespace DataServer
 			}
 			while (sha <= 0.0 && track != 32);
 
-			for (int frame = 0; frame < calirex; frame++)
+			for (int frame = 0; frame < pointsPerFrame; frame++)
 			{
-				S = (frame + track) % calirex;
+				S = (frame + track) % pointsPerFrame;
 				vectextemp[0, frame] = this.ActiveFraData.fra_osc_data[1, S];
 				vectextemp[1, frame] = this.ActiveFraData.fra_osc_data[2, S];
 			}
@@ -835,7 +835,7 @@ namespace DataServer
 			if ((this.ActiveRecord.BCR & 2) != 0)
 				fra_imagint_shorted = this.Method.CalibrationData.PGAy.ShortedGain;
 
-			for (int frame = 0; frame < calirex; frame++)
+			for (int frame = 0; frame < pointsPerFrame; frame++)
 			{
 				this.ActiveFraData.fra_osc_data[1, frame] = vectextemp[0, frame] / fra_reale_shorted;
 				this.ActiveFraData.fra_osc_data[2, frame] = vectextemp[1, frame] / fra_imagint_shorted;
@@ -907,8 +907,8 @@ namespace DataServer
 			// Dividing the sums by N/2 gives the Fourier amplitudes. The sine terms are negated to
 			// form the imaginary parts.
 			if (this.Method.CalibrationData.EIS.Count > 0)
-				this.CalibratePoint_Eis((2.0 * fra_realintdis / (double)(calirex)), (-2.0 * fra_realint / (double)(calirex)),
-					(2.0 * fra_imagintdis / (double)(calirex)), (-2.0 * fra_imagint / (double)(calirex)),
+				this.CalibratePoint_Eis((2.0 * fra_realintdis / (double)(pointsPerFrame)), (-2.0 * fra_realint / (double)(pointsPerFrame)),
+					(2.0 * fra_imagintdis / (double)(pointsPerFrame)), (-2.0 * fra_imagint / (double)(pointsPerFrame)),
 					this.ActiveRecord.GainX, this.ActiveRecord.GainY,
 					frq, CaliMethodLoc, (ushort)this.FDummyNr, this.ActiveRecord.CR, this.ActiveRecord.BCR, this.ActiveRecord.Config2,
 					ref Iv, ref Ev);
@@ -919,11 +919,11 @@ namespace DataServer
 			// detector correction
 			if (this.Detector == 8)
 			{
-				Iv = System.Math.Sqrt(Utils.Sqr(fra_imagint / (double)(calirex))
-					+ Utils.Sqr(fra_imagintdis / (double)(calirex)));
+				Iv = System.Math.Sqrt(Utils.Sqr(fra_imagint / (double)(pointsPerFrame))
+					+ Utils.Sqr(fra_imagintdis / (double)(pointsPerFrame)));
 
-				Ev = System.Math.Sqrt(Utils.Sqr(fra_realint / (double)(calirex))
-					+ Utils.Sqr(fra_realintdis / (double)(calirex)));
+				Ev = System.Math.Sqrt(Utils.Sqr(fra_realint / (double)(pointsPerFrame))
+					+ Utils.Sqr(fra_realintdis / (double)(pointsPerFrame)));
 			}
 
 			// inductive correction, if selected
@@ -966,7 +966,7 @@ namespace DataServer
 			// this point.
 			this.FillPeripheralGroup(count * this.scanproperties.interval_time);
 
-			for (int frame = 0; frame < calirex; frame++)
+			for (int frame = 0; frame < pointsPerFrame; frame++)
 			{
 				ActiveFraData.fra_osc_data[1, frame] = (ActiveFraData.fra_osc_data[1, frame] * Iexpected / 100);
 				ActiveFraData.fra_osc_data[2, frame] = (ActiveFraData.fra_osc_data[2, frame] * Calibe / 100);
@@ -993,10 +993,10 @@ namespace DataServer
 			this.ActiveFraData.fra_osc_data[0, 11] = this.ActiveRecord.BCR;
 			this.ActiveFraData.fra_osc_data[0, 12] = Iv;
 			this.ActiveFraData.fra_osc_data[0, 13] = Ev;
-			this.ActiveFraData.fra_osc_data[0, 14] = System.Math.Sqrt(Utils.Sqr(fra_realint / (double)(calirex))
-			   + Utils.Sqr(fra_realintdis / (double)(calirex))) * k3q;
-			this.ActiveFraData.fra_osc_data[0, 15] = System.Math.Sqrt(Utils.Sqr(fra_imagint / (double)(calirex))
-			   + Utils.Sqr(fra_imagintdis / (double)(calirex))) * k3d;
+			this.ActiveFraData.fra_osc_data[0, 14] = System.Math.Sqrt(Utils.Sqr(fra_realint / (double)(pointsPerFrame))
+			   + Utils.Sqr(fra_realintdis / (double)(pointsPerFrame))) * k3q;
+			this.ActiveFraData.fra_osc_data[0, 15] = System.Math.Sqrt(Utils.Sqr(fra_imagint / (double)(pointsPerFrame))
+			   + Utils.Sqr(fra_imagintdis / (double)(pointsPerFrame))) * k3d;
 			this.ActiveFraData.fra_osc_data[0, 16] = fra_realintdispure;
 			this.ActiveFraData.fra_osc_data[0, 17] = fra_realintpure;
 			this.ActiveFraData.fra_osc_data[0, 18] = fra_imagintdispure;
@@ -1018,7 +1018,7 @@ namespace DataServer
 			result = new PacketProcessorData.ResultFraRecord
 			{
 				fra_osc_data = this.ActiveFraData.fra_osc_data,
-				np = calirex
+				np = pointsPerFrame
 			};
 			// The record's data array is shared with ActiveFraData until it is replaced by the
 			// next call.
