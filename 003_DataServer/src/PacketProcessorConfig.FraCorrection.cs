@@ -558,10 +558,10 @@ namespace DataServer
 			PacketProcessorData.ResultFraRecord t = new PacketProcessorData.ResultFraRecord();
 			t.fra_osc_data = new double[3, 32];
 			// -999 in slot [0,1] marks this as a realtime entry rather than a scan point.
-			t.fra_osc_data[0, 1] = -999.0;
-			t.fra_osc_data[0, 0] = (double)RsCsGroup.X;
-			t.fra_osc_data[0, 12] = RsCsGroup.Rs;
-			t.fra_osc_data[0, 13] = RsCsGroup.Cs;
+			t.fra_osc_data[0, PacketProcessorData.fi1_Cr] = -999.0;
+			t.fra_osc_data[0, PacketProcessorData.fi1_Freq] = (double)RsCsGroup.X;
+			t.fra_osc_data[0, PacketProcessorData.fi1_Z1] = RsCsGroup.Rs;
+			t.fra_osc_data[0, PacketProcessorData.fi1_Z2] = RsCsGroup.Cs;
 			t.np = 0;
 			IDFfra.IDFFraData.Add(t);
 			IDFfra.HasData = true;

@@ -976,44 +976,44 @@ namespace DataServer
 			CalculateFraQuality(ExtraSelect, max_frame, out double Real_Imped, out double Imag_Imped, out double Q_factorI, out double Q_factorE);
 
 			//for values to be stored directly in .IDS file Device valid struct
-			this.ActiveFraData.fra_osc_data[0, 0] = frq;
-			this.ActiveFraData.fra_osc_data[0, 1] = this.ActiveRecord.CR;
-			this.ActiveFraData.fra_osc_data[0, 2] = this.ActiveRecord.Status;
-			this.ActiveFraData.fra_osc_data[0, 3] = this.ActiveRecord.GainX;
-			this.ActiveFraData.fra_osc_data[0, 4] = this.ActiveRecord.GainY;
-			this.ActiveFraData.fra_osc_data[0, 5] = this.ActiveRecord.Config2;
-			this.ActiveFraData.fra_osc_data[0, 6] = this.Flast_Edc;
-			this.ActiveFraData.fra_osc_data[0, 7] = this.Flast_Idc;
-			this.ActiveFraData.fra_osc_data[0, 8] = ocp_value;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_Freq] = frq;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_Cr] = this.ActiveRecord.CR;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_Status] = this.ActiveRecord.Status;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_gainx] = this.ActiveRecord.GainX;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_gainy] = this.ActiveRecord.GainY;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_Config2] = this.ActiveRecord.Config2;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_LastEdc] = this.Flast_Edc;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_LastIdc] = this.Flast_Idc;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_Ocp] = ocp_value;
 			// The OLE Automation date is split into the whole day number and ten times the
 			// fraction of the day.
 			double now = System.DateTime.Now.ToOADate();
-			this.ActiveFraData.fra_osc_data[0, 9] = System.Math.Truncate(now);
-			this.ActiveFraData.fra_osc_data[0, 10] = (now - System.Math.Truncate(now)) * 10.0;
-			this.ActiveFraData.fra_osc_data[0, 11] = this.ActiveRecord.BCR;
-			this.ActiveFraData.fra_osc_data[0, 12] = Iv;
-			this.ActiveFraData.fra_osc_data[0, 13] = Ev;
-			this.ActiveFraData.fra_osc_data[0, 14] = System.Math.Sqrt(Utils.Sqr(fra_realint / (double)(pointsPerFrame))
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_Date1] = System.Math.Truncate(now);
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_Date2] = (now - System.Math.Truncate(now)) * 10.0;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_Bcr] = this.ActiveRecord.BCR;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_Z1] = Iv;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_Z2] = Ev;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_15] = System.Math.Sqrt(Utils.Sqr(fra_realint / (double)(pointsPerFrame))
 			   + Utils.Sqr(fra_realintdis / (double)(pointsPerFrame))) * k3q;
-			this.ActiveFraData.fra_osc_data[0, 15] = System.Math.Sqrt(Utils.Sqr(fra_imagint / (double)(pointsPerFrame))
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_16] = System.Math.Sqrt(Utils.Sqr(fra_imagint / (double)(pointsPerFrame))
 			   + Utils.Sqr(fra_imagintdis / (double)(pointsPerFrame))) * k3d;
-			this.ActiveFraData.fra_osc_data[0, 16] = fra_realintdispure;
-			this.ActiveFraData.fra_osc_data[0, 17] = fra_realintpure;
-			this.ActiveFraData.fra_osc_data[0, 18] = fra_imagintdispure;
-			this.ActiveFraData.fra_osc_data[0, 19] = fra_imagintpure;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_cosx] = fra_realintdispure;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_sinx] = fra_realintpure;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_cosy] = fra_imagintdispure;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_siny] = fra_imagintpure;
 			double timepassed = this.NumberOfSecondsSince(this.FStartTime);
-			this.ActiveFraData.fra_osc_data[0, 20] = timepassed;
-			this.ActiveFraData.fra_osc_data[0, 21] = this.ActiveRecord.Data1;
-			this.ActiveFraData.fra_osc_data[0, 22] = this.ActiveRecord.Data2;
-			this.ActiveFraData.fra_osc_data[0, 23] = fra_reale2;
-			this.ActiveFraData.fra_osc_data[0, 24] = fra_realint2;
-			this.ActiveFraData.fra_osc_data[0, 25] = fra_image2;
-			this.ActiveFraData.fra_osc_data[0, 26] = fra_imagint2;
-			this.ActiveFraData.fra_osc_data[0, 27] = this.ActiveRecord.Data1;
-			this.ActiveFraData.fra_osc_data[0, 28] = this.ActiveRecord.Data2;
-			this.ActiveFraData.fra_osc_data[0, 29] = keyr;
-			this.ActiveFraData.fra_osc_data[0, 30] = keyi;
-			this.ActiveFraData.fra_osc_data[0, 31] = FDummyNr;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_Duration] = timepassed;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_22] = this.ActiveRecord.Data1;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_23] = this.ActiveRecord.Data2;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_cos3x] = fra_reale2;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_sin3x] = fra_realint2;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_cos3y] = fra_image2;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_sin3y] = fra_imagint2;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_Data1] = this.ActiveRecord.Data1;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_Data2] = this.ActiveRecord.Data2;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_FraQual] = keyr;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_Ohr] = keyi;
+			this.ActiveFraData.fra_osc_data[0, PacketProcessorData.fi1_Dummy] = FDummyNr;
 
 			result = new PacketProcessorData.ResultFraRecord
 			{
