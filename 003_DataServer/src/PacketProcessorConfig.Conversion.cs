@@ -53,10 +53,10 @@ namespace DataServer {
             // IPType 2 always uses the standard list. IPType 3 uses the 100V list only with XR20V.
             // Other values keep the list chosen above.
             switch (Method.DeviceRecord.IPType) {
-                case 2:
+                case (int)InstrumentDriver.DeviceSpecialIP.hasHighpowerGalvanostat:
                     potentialrangelist = p_potentialrangestrings;
                     break;
-                case 3: {
+                case (int)InstrumentDriver.DeviceSpecialIP.hasHighpowerPotential: {
                         if (OptionsEnvXR20V())
                             potentialrangelist = p_100Vpotentialrangestrings;
                         else

@@ -844,7 +844,7 @@ namespace DataServer
 			// For scan type 0 the real frequency is taken from the list. Fracount must already be
 			// incremented for this point, so index Fracount - 1 is used. A missing entry gives 0
 			// Hz.
-			if ((int)this.Fe_scan == 0)
+			if (this.Fe_scan == EscanType.no_sc)
 			{
 				if (Fracount - 1 < ActualFreqs.Count)
 				{

@@ -1479,7 +1479,7 @@ namespace DataServer.Device
             Packet packet = new Packet
             {
                 Id = (int)PacketID.FAST_SCAN_MODE,
-                Data = new byte[] { 1, 0, 0, 0, (byte)(enable ? 0 : 1) }
+                Data = new byte[] { (byte)IOControlCommand.SETDTR, 0, 0, 0, (byte)(enable ? 0 : 1) }
             };
             if (WritePacket(packet) != RESULT.OK)
             {
