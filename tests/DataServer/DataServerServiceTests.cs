@@ -111,5 +111,15 @@ namespace Tests.DataServer
 
             Assert.Equal(RESULT.OK, Call(c => c.Disconnect(DisconnectOptions.ABORT)));
         }
+
+        [Fact]
+        public void InstrumentBootedOnStartupConnectsRightAfterItsSettings()
+        {
+            // A "Y" instrument is booted by a startup task; Connect waits for it instead of sharing the port.
+            Assert.Equal(RESULT.OK, Call(c => c.SetUSBDeviceSettings(DummySettings("Y1"))));
+            Assert.Equal(RESULT.OK, Call(c => c.Connect()));
+            Assert.Equal("IVY1", Call(c => c.GetDeviceRecord()).SerialNumber);
+            Assert.Equal(RESULT.OK, Call(c => c.Disconnect(DisconnectOptions.ABORT)));
+        }
     }
 }

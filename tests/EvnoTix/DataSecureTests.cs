@@ -26,6 +26,7 @@ namespace EvnoTix.Tests
         public readonly string IP;
         public readonly int[] Ports;                // data, config, FTP, one per instrument
         public readonly string Files;               // the box's measurements folder (its FTP root)
+        public readonly string Stubs;               // stubs/datasecure: the start script, settings and the test key
         private readonly Process process;
         private readonly string ini = Path.GetTempFileName();
 
@@ -37,13 +38,13 @@ namespace EvnoTix.Tests
             {
                 folder = Path.GetDirectoryName(folder);
             }
-            string stubs = Path.Combine(folder, "stubs", "datasecure");
-            string[] lines = File.ReadAllLines(Path.Combine(stubs, "box.ini"))
+            Stubs = Path.Combine(folder, "stubs", "datasecure");
+            string[] lines = File.ReadAllLines(Path.Combine(Stubs, "box.ini"))
                 .Select(l => settings.FirstOrDefault(s => l.StartsWith(s.Substring(0, s.IndexOf('=') + 1))) ?? l).ToArray();
             File.WriteAllLines(ini, lines);
             Ports = FreePorts(ip, 3 + lines.Count(l => l.StartsWith("instrument") && !l.EndsWith("=")));
 
-            process = Process.Start(new ProcessStartInfo("bash", $"{stubs}/start -a {ip} -s {ini} {(ssh ? "--ssh " : "")}{string.Join(" ", Ports)}")
+            process = Process.Start(new ProcessStartInfo("bash", $"{Stubs}/start -a {ip} -s {ini} {(ssh ? "--ssh " : "")}{string.Join(" ", Ports)}")
                 { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
             new Thread(() => process.StandardError.ReadToEnd()) { IsBackground = true }.Start();
             string line;
@@ -266,7 +267,13 @@ namespace EvnoTix.Tests
         public void UpdateCommandCopiesTheScriptAndMakesItRunnableOverSsh()
         {
             string script = Path.Combine(box.Files, "updates", "wivi.sh"), copy = Path.Combine(box.Files, "..", "bin", "wivi.sh");
+            string key = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ds_key");
             Directory.CreateDirectory(Path.GetDirectoryName(script));
+            File.WriteAllText(script, "echo update\n");
+            // No key is built into the manager: without the key file beside it there is no login.
+            File.Delete(key);
+            Assert.False(manager.Call(c => c.RunDataSecureUpdateCommand(DataSecureFixture.Serial)));
+            File.Copy(Path.Combine(box.Stubs, "ds_key"), key);
             File.Delete(script);
             Assert.False(manager.Call(c => c.RunDataSecureUpdateCommand(DataSecureFixture.Serial)));
 

@@ -545,6 +545,14 @@ namespace EvnoTix.Tests
                     Assert.Equal(5L, Manager.Rows(index, "PRAGMA user_version").Single()[0]);
                     File.Copy(escape, Path.Combine(Dummy.Measurements, "DataServer_" + dummy.Serial + "_again.idf.sqlite"));
                     Manager.Poll(() => indexed().Count == 3 && indexed().Any(r => ((string)r[0]).EndsWith(project + "/" + name)), 20000);
+
+                    // An index that cannot be opened fails that rescan only: the next file change starts another.
+                    File.WriteAllText(index, "not an index");
+                    File.Copy(escape, Path.Combine(Dummy.Measurements, "DataServer_" + dummy.Serial + "_unindexed.idf.sqlite"));
+                    Thread.Sleep(4000);
+                    File.Delete(index);
+                    File.Copy(escape, Path.Combine(Dummy.Measurements, "DataServer_" + dummy.Serial + "_later.idf.sqlite"));
+                    Manager.Poll(() => indexed().Count == 5, 20000);
                 }
                 finally
                 {
@@ -572,7 +580,8 @@ namespace EvnoTix.Tests
                     // A names file that cannot be read: the devices go back to their serial numbers.
                     File.WriteAllLines(names, new[] { "[ChannelNames]", dummy.Serial });
                     Manager.Poll(() => shown() == dummy.Serial);
-                    File.WriteAllLines(names, new[] { "[ChannelNames]", dummy.Serial + "=Bench 7" });
+                    // A serial named twice (the second time in other letter case): the first name counts.
+                    File.WriteAllLines(names, new[] { "[ChannelNames]", dummy.Serial + "=Bench 7", dummy.Serial.ToLower() + "=Bench 8" });
                     Manager.Poll(() => shown() == "Bench 7");
 
                     // The DataServer got the name: its measurement carries it.

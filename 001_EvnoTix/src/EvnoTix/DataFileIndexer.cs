@@ -172,15 +172,16 @@ ON CONFLICT(file, measurement_id) DO UPDATE SET start_time=@start_time, end_time
         private void OnUpdateIndexDB(object sender, ElapsedEventArgs e)
         {
             logger.Info("> OnUpdateIndexDB");
-            // Raising events is switched off during the rescan so the scan's own file access does
-            // not restart the timer; it is switched back on at the end even after errors.
-            Watcher.EnableRaisingEvents = false;
             Stopwatch swAll = new Stopwatch();
             swAll.Start();
 
             Stopwatch sw = new Stopwatch();
 
             SQLiteConnection dbConnection = OpenIndexDB();
+            // Raising events is switched off during the rescan so the scan's own file access does
+            // not restart the timer; it is switched back on at the end even after errors. An index
+            // that cannot be opened ends the rescan before, so file changes still start the next.
+            Watcher.EnableRaisingEvents = false;
 
             // get the files in the index.db
             Dictionary<string, int> filesInDB = new Dictionary<string, int>();

@@ -402,19 +402,18 @@ namespace EvnoTix
         public ThriftDataServer.RESULT RunUpdateCommands(String host, Int32 port)
         {
             ThriftDataServer.RESULT ret = ThriftDataServer.RESULT.OK;
-            // Authentication tries the embedded key first and then an empty password, both as
-            // root.
+            // Authentication is by the key alone, as root.
             String userName = "root";
             Int32 timeout = 5000; // 5 seconds
-            String password = String.Empty;
 
             // convert text into privateKey
             PrivateKeyFile privateKey = null;
             try
             {
-                // The key comes from an embedded resource as ASCII PEM text. A parse failure is
-                // logged, and the method returns FAILED without opening an SSH connection.
-                using (MemoryStream memoryStream = new MemoryStream(Encoding.ASCII.GetBytes(DataServerManager.Properties.Resources.DSPrivateKey)))
+                // The key is PEM text in the file ds_key beside the program, so none is built into
+                // it. A missing or unreadable key is logged, and the method returns FAILED without
+                // opening an SSH connection.
+                using (MemoryStream memoryStream = new MemoryStream(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ds_key"))))
                 {
                     privateKey = new
                         PrivateKeyFile(memoryStream);
@@ -430,9 +429,7 @@ namespace EvnoTix
                 PrivateKeyFile[] privateKeys = { privateKey };
                 List<AuthenticationMethod> methods = new List<AuthenticationMethod>(new AuthenticationMethod[]{		
                          // Try to authenticate with the private key
-					    new PrivateKeyAuthenticationMethod(userName, privateKeys),
-					    // Try to authenticate with the password
-					    new PasswordAuthenticationMethod(userName, password)
+					    new PrivateKeyAuthenticationMethod(userName, privateKeys)
 				    });
                 SshClient client = new SshClient(new ConnectionInfo(host, port, userName, methods.ToArray()));
                 try

@@ -58,8 +58,10 @@ namespace EvnoTix
                     Key = line.Substring(0, line.IndexOf("=")).ToUpper(),
                     Value = line.Substring(line.IndexOf("=") + 1)
                 })
-                .Distinct() // background thread might write the settings whenever changed. Duplicates are allowed.
-                .ToDictionary(pair => pair.Key, pair => pair .Value);
+                // background thread might write the settings whenever changed. Duplicates are
+                // allowed; the first value of a key counts.
+                .GroupBy(pair => pair.Key)
+                .ToDictionary(group => group.Key, group => group.First().Value);
         }
 
         private bool CheckFile()

@@ -23,10 +23,12 @@ namespace DataServer.Device
 
         USBDeviceSettings settings;
         USBDriverInterface driver;
+        Task startupTask;
         
         /// <summary>
         /// Startup runs on a background task so the constructor does not block; its RESULT is not
-        /// observed here.
+        /// observed here. Connect, the commands and the recovery wait for it, so that it does not
+        /// open or close the port under them.
         /// </summary>
         public DeviceUSB(USBDeviceSettings newSettings) 
         {
@@ -37,7 +39,7 @@ namespace DataServer.Device
             
             CreateDriver(newSettings.DriverType);
 
-            Task.Factory.StartNew(() =>
+            startupTask = Task.Factory.StartNew(() =>
             {
                 return StartupBlueToothDevice();
             }
@@ -119,6 +121,7 @@ namespace DataServer.Device
         {
             RESULT result;
 
+            startupTask.Wait();
             if (driver.IsOpen == false)
             {
                 result = Open();
@@ -329,6 +332,7 @@ namespace DataServer.Device
         {
             RESULT result = RESULT.FAILED;
 
+            startupTask.Wait();
             // Calling this while already connected does nothing and returns FAILED.
             if (Status.Connection != ConnectionStatus.CONNECTED)
             {
@@ -566,14 +570,15 @@ namespace DataServer.Device
                 result = RESULT.FAILED;
             }
 
-            // The remainder is retried only when the driver call itself succeeded.
+            // The remainder is retried only when the driver call itself succeeded; a write that
+            // timed out with nothing written fails instead of being retried forever.
             if (BytesWritten < data.Length && result == RESULT.OK)
             {
                 int remainingBytes = (int)(data.Length - BytesWritten);
                 logger.Warn("Wrote {0} instead of {1} bytes, send remaining {2} bytes", BytesWritten, data.Length, remainingBytes);
                 byte[] newData = new byte[remainingBytes];
                 Buffer.BlockCopy(data, (int)BytesWritten, newData, 0, remainingBytes);
-                result = Write(newData);
+                result = BytesWritten == 0 ? RESULT.FAILED : Write(newData);
             }
 
             return result;
@@ -1202,6 +1207,7 @@ namespace DataServer.Device
         public override RESULT RunRecovery()
         {
             // A port opened here is closed again afterwards, as ExecuteUSBDeviceCommand does.
+            startupTask.Wait();
             if (driver.IsOpen == false)
             {
                 RESULT opened = Open();
