@@ -406,18 +406,15 @@ namespace EvnoTix
             String userName = "root";
             Int32 timeout = 5000; // 5 seconds
 
-            // convert text into privateKey
+            // read the privateKey
             PrivateKeyFile privateKey = null;
             try
             {
                 // The key is PEM text in the file ds_key beside the program, so none is built into
                 // it. A missing or unreadable key is logged, and the method returns FAILED without
                 // opening an SSH connection.
-                using (MemoryStream memoryStream = new MemoryStream(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ds_key"))))
-                {
-                    privateKey = new
-                        PrivateKeyFile(memoryStream);
-                }
+                privateKey = new
+                    PrivateKeyFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ds_key"));
             }
             catch (Exception e)
             {
